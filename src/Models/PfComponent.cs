@@ -1,0 +1,11 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace lorvonex.Models
+{
+    public class PfComponent
+    {
+        [Key]
+        public int Id { get; set; }
+        public int ComponentId { get; set; }
+    }
+}
