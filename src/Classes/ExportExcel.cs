@@ -51,7 +51,7 @@ namespace lorvonex.Classes
                         TextBlock cell = column.GetCellContent(item) as TextBlock;
                         if (cell != null)
                         {
-                            if (cell.HorizontalAlignment == HorizontalAlignment.Right  // if true, then it is a value to be written in number format
+                            if (cell.HorizontalAlignment == System.Windows.HorizontalAlignment.Right  // if true, then it is a value to be written in number format
                                 && double.TryParse(cell.Text, out double dNumeric))
                             {
                                 newRow.CreateCell(columnCounter).SetCellValue(dNumeric);

@@ -12,7 +12,7 @@ namespace lorvonex.Classes
     public class LicenseHelper
     {
         static HttpClient httpClient = new HttpClient();
-        static string ApiEndPoint = "https://licensing.example";
+        static string ApiEndPoint = Environment.GetEnvironmentVariable("LORVONEX_LICENSE_API") ?? "https://licensing.example";
 
         public bool Result = false;
         public string Message = "Not implemented";

@@ -8,6 +8,7 @@ using System.Drawing;
 using System.Windows.Controls;
 using System.Windows;
 using System.IO;
+using ToastNotifications.Messages;
 
 namespace lorvonex.Classes
 {
