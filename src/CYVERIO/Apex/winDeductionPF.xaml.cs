@@ -292,6 +292,41 @@ namespace lorvonex
             LoadNumbers(false);
         }
 
+        private void LoadNumbers(bool emptyOnly)
+        {
+            try
+            {
+                using (AppDbContext db = new AppDbContext())
+                {
+                    var profiles = db.WorkProfiles.Where(a => a.IsActive == true).OrderByDescending(a => a.StartDate).ToList();
+                    var departments = db.Departments.ToList();
+                    var designations = db.Designations.ToList();
+                    numbers = db.Employees.OrderBy(a => a.DisplayName).ToList()
+                        .Where(a => emptyOnly == false || string.IsNullOrWhiteSpace(a.Uan))
+                        .Select(emp =>
+                        {
+                            var wp = profiles.FirstOrDefault(a => a.EmployeeId == emp.Id);
+                            return new NumberDTO()
+                            {
+                                id = emp.Id,
+                                name = emp.DisplayName,
+                                department = wp == null ? "" : departments.Where(a => a.Id == wp.DepartmentId).Select(a => a.Name).FirstOrDefault(),
+                                designation = wp == null ? "" : designations.Where(a => a.Id == wp.DesignationId).Select(a => a.Name).FirstOrDefault(),
+                                uan = emp.Uan
+                            };
+                        })
+                        .ToList();
+                    EmployeeGrid.ItemsSource = null;
+                    EmployeeGrid.ItemsSource = numbers;
+                }
+            }
+            catch (Exception e1)
+            {
+                Logger.LogIt("error", "winDeductionPF | LoadNumbers | " + e1.Message);
+                MessageBox.Show("A problem occurred.\n" + e1.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
         /// <summary>
         /// DTO for employee PF numbers (UAN)
         /// </summary>
