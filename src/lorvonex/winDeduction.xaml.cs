@@ -300,6 +300,7 @@ namespace lorvonex
                 }
                 item.FixedCondition = true;
                 item.FixedConditionAmount = pamt;
+                item.FixedConditionLessThan = rdConditionLess.IsChecked == true;
                 ds.Entry(item).State = System.Data.Entity.EntityState.Modified;
                 ds.DeductionConditionalComponents.RemoveRange(ds.DeductionConditionalComponents.Where(a => a.DeductionId == DeductionId).ToList());
                 ds.DeductionConditionalComponents.AddRange(CompList);

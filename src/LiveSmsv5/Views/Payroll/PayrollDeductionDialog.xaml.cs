@@ -33,6 +33,7 @@ namespace lorvonex
             txtAlias.Text = alias;
             cmbDedType.Text = dedtype;
             txtSortid.Text = sortid.ToString();
+            Chkactive.IsChecked = active;
 
             cmbDedType.Items.Add(new { Value = "F", Text = "Fixed" });
             cmbDedType.Items.Add(new { Value = "P", Text = "Percent" });
