@@ -195,7 +195,7 @@ namespace lorvonex
                 //copy the temporary file
                 File.Copy(filePath, tempExpPath);
 
-                Process.Start(tempExpPath);
+                Process.Start(new ProcessStartInfo(tempExpPath) { UseShellExecute = true });
             }
             else
             {
@@ -209,7 +209,7 @@ namespace lorvonex
             OpenFileDialog openDialog = new OpenFileDialog();
             openDialog.DefaultExt = ".xls";
             openDialog.Filter = "Microsoft Excel Files | *.xls;*.xlsx";
-            openDialog.Title = "Import Employees";
+            openDialog.Title = "Import Designations";
 
             //// Show the Dialog. If user choose Cancel, leave
             if (openDialog.ShowDialog() == false) return;
@@ -340,7 +340,7 @@ namespace lorvonex
                             sw.WriteLine(log);
                     }
 
-                    Process.Start(tempLogPath);
+                    Process.Start(new ProcessStartInfo(tempLogPath) { UseShellExecute = true });
                 }
 
                 // reload data
