@@ -1,6 +1,7 @@
 using lorvonex.Models;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -42,6 +43,40 @@ namespace lorvonex
             }
             DeletionDone = true;
             Loaddata();
+        }
+
+        public void Loaddata()
+        {
+            if (EmployeeId <= 0) return;
+
+            using (var db = new AppDbContext())
+            {
+                var einfo = db.Employees.Find(EmployeeId);
+                if (einfo == null)
+                    return;
+                lblEmployeeName.Content = einfo.DisplayName;
+
+                var locations = db.Locations.ToDictionary(a => a.Id, a => a.Name);
+                var costcenters = db.CostCenters.ToDictionary(a => a.Id, a => a.Name);
+                var departments = db.Departments.ToDictionary(a => a.Id, a => a.Name);
+                var designations = db.Designations.ToDictionary(a => a.Id, a => a.Name);
+                var shifts = db.Shifts.ToDictionary(a => a.Id, a => a.Name);
+
+                List<WProfile> profiles = db.WorkProfiles.Where(a => a.EmployeeId == EmployeeId).OrderByDescending(a => a.StartDate).ToList()
+                    .Select(w => new WProfile
+                    {
+                        id = w.Id,
+                        _date = w.StartDate,
+                        date = w.StartDate.ToString("dd-MM-yyyy"),
+                        location = locations.TryGetValue(w.LocationId, out string l) ? l : "",
+                        costcenter = costcenters.TryGetValue(w.CostCenterId, out string c) ? c : "",
+                        department = departments.TryGetValue(w.DepartmentId, out string d) ? d : "",
+                        designation = designations.TryGetValue(w.DesignationId, out string g) ? g : "",
+                        shift = shifts.TryGetValue(w.ShiftId, out string s) ? s : "",
+                        delete = "Delete"
+                    }).ToList();
+                GridDate.ItemsSource = profiles;
+            }
         }
 
         private void btnExit_Click(object sender, RoutedEventArgs e)

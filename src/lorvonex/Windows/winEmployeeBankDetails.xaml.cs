@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using lorvonex.Models;
+using ToastNotifications.Messages;
 
 namespace lorvonex
 {

@@ -60,6 +60,40 @@ namespace lorvonex
             cmbRoE.SelectedIndex = 0;
 
         }
+
+        private void GetEmployee(int Id)
+        {
+            try
+            {
+                using (AppDbContext dbContext = new AppDbContext())
+                {
+                    Employee employee = dbContext.Employees.Find(Id);
+                    if (employee == null)
+                    {
+                        ClearPage();
+                        return;
+                    }
+
+                    EmployeeId = employee.Id;
+                    DateOfJoining = employee.DateOfJoining;
+                    lblemployee.Content = employee.EmployeeCode + " - " + employee.DisplayName;
+                    lblDOJ.Content = employee.DateOfJoining.ToString("dd/MM/yyyy");
+                    lblNotice.Content = employee.NoticePeriodDays.ToString();
+
+                    WorkProfile profile = dbContext.WorkProfiles.Where(a => a.EmployeeId == Id && a.IsActive == true).FirstOrDefault()
+                        ?? dbContext.WorkProfiles.Where(a => a.EmployeeId == Id).OrderByDescending(a => a.StartDate).FirstOrDefault();
+                    lblLocation.Content = profile == null ? "-" : dbContext.Locations.Where(a => a.Id == profile.LocationId).Select(a => a.Name).FirstOrDefault() ?? "-";
+                    lblCostCenter.Content = profile == null ? "-" : dbContext.CostCenters.Where(a => a.Id == profile.CostCenterId).Select(a => a.Name).FirstOrDefault() ?? "-";
+                    lblDepartment.Content = profile == null ? "-" : dbContext.Departments.Where(a => a.Id == profile.DepartmentId).Select(a => a.Name).FirstOrDefault() ?? "-";
+                    lblDesignation.Content = profile == null ? "-" : dbContext.Designations.Where(a => a.Id == profile.DesignationId).Select(a => a.Name).FirstOrDefault() ?? "-";
+                }
+            }
+            catch (Exception ex)
+            {
+                Classes.Logger.LogIt("error", "winEmployeeExit | GetEmployee | " + ex.Message);
+                _ = MessageBox.Show("An error occurred.\n" + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
         #endregion
 
         #region Button Click Functions

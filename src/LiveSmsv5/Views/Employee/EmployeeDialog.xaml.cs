@@ -90,6 +90,39 @@ namespace lorvonex
             ApplyFilters();
         }
 
+        private void LoadEmp()
+        {
+            using (AppDbContext db = new AppDbContext())
+            {
+                var locations = db.Locations.ToDictionary(a => a.Id, a => a.Name);
+                var departments = db.Departments.ToDictionary(a => a.Id, a => a.Name);
+                var designations = db.Designations.ToDictionary(a => a.Id, a => a.Name);
+                // the profile in force: the active one, else the latest
+                var profiles = db.WorkProfiles.OrderByDescending(a => a.IsActive).ThenByDescending(a => a.StartDate).ToList()
+                    .GroupBy(a => a.EmployeeId).ToDictionary(g => g.Key, g => g.First());
+
+                employees = db.Employees.OrderBy(a => a.DisplayName).ToList().Select(e =>
+                {
+                    profiles.TryGetValue(e.Id, out WorkProfile wp);
+                    return new EmployeeDTO
+                    {
+                        id = e.Id,
+                        empcode = e.EmployeeCode,
+                        empname = e.DisplayName,
+                        isactive = e.IsActive,
+                        location = wp != null && locations.TryGetValue(wp.LocationId, out string l) ? l : "",
+                        department = wp != null && departments.TryGetValue(wp.DepartmentId, out string d) ? d : "",
+                        designation = wp != null && designations.TryGetValue(wp.DesignationId, out string g) ? g : "",
+                        _doj = e.DateOfJoining,
+                        doj = e.DateOfJoining.ToString("dd/MM/yyyy"),
+                        sel = "Select"
+                    };
+                }).ToList();
+            }
+
+            ApplyFilters();
+        }
+
         private void ApplyFilters()
         {
             if (String.IsNullOrWhiteSpace(searchFilter) && chkActive.IsChecked == false)
