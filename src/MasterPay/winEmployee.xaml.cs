@@ -204,6 +204,8 @@ namespace lorvonex
                     bi.EndInit();
                     imgEmployee.Source = bi;
                 }
+                else
+                    imgEmployee.Source = null;
 
                 LoadProfiles();
                 LoadSalary();
@@ -302,11 +304,17 @@ namespace lorvonex
             {
                 // load the latest salary record
                 var salaryRecord = _context.Salaries.Where(a => a.EmployeeId == EmployeeId).OrderByDescending(a => a.StartDate).FirstOrDefault();
+                fixedSalary.ForEach(a => a.amount = 0);
+                rateSalary.ForEach(a => a.amount = 0);
+                timeSalary.ForEach(a => a.amount = 0);
 
                 if (salaryRecord == null)
                 {
                     StartDateSalary = dtDOJ.SelectedDate == null ? DateTime.Today : dtDOJ.SelectedDate.Value;
                     lblDateSalary.Content = StartDateSalary.ToString("dd/MM/yyyy");
+                    SalGridFixed.Items.Refresh();
+                    SalGridRate.Items.Refresh();
+                    SalGridTime.Items.Refresh();
                     return;
                 }
 
@@ -353,7 +361,7 @@ namespace lorvonex
                 btnDeactivate.IsEnabled = false;
                 btnDelete.IsEnabled = false;
 
-                lblRelativeNotice.Visibility = Visibility.Hidden;
+                lblRelativeNotice.Visibility = Visibility.Visible;
                 stackRelatives.IsEnabled = false;
 
                 StartDateProfile = DateTime.Today;
@@ -564,7 +572,10 @@ namespace lorvonex
             win.EmployeeId = EmployeeId;
             win.ShowDialog();
             if (win.DeletionDone)
+            {
+                Classes.DbFunctions.SetActiveWorkProfiles(EnVar.ActivePeriodId);
                 LoadProfiles();
+            }
             win.Close();
         }
 
@@ -595,8 +606,11 @@ namespace lorvonex
                 fixedSalary.ForEach(a => a.amount = 0);
                 rateSalary.ForEach(a => a.amount = 0);
                 timeSalary.ForEach(a => a.amount = 0);
+                SalGridFixed.ItemsSource = null;
                 SalGridFixed.ItemsSource = fixedSalary;
+                SalGridRate.ItemsSource = null;
                 SalGridRate.ItemsSource = rateSalary;
+                SalGridTime.ItemsSource = null;
                 SalGridTime.ItemsSource = timeSalary;
             }
             win.Close();
@@ -608,7 +622,10 @@ namespace lorvonex
             win.EmployeeId = EmployeeId;
             win.ShowDialog();
             if (win.DeletionDone)
+            {
+                Classes.DbFunctions.SetActiveSalaries(EnVar.ActivePeriodId);
                 LoadSalary();
+            }
             win.Close();
         }
 
@@ -818,6 +835,7 @@ namespace lorvonex
 
                         lblTitle.Content = "View/Edit Employee";
                         txtEmpCode.Content = emp.EmployeeCode;
+                        EnableDisableControls();
                         ToastNotifications.Messages.InformationExtensions.ShowInformation(EnVar.toastNotifier, "Employee record successfully created");
                     }
                     else
@@ -949,6 +967,8 @@ namespace lorvonex
                         ToastNotifications.Messages.InformationExtensions.ShowInformation(EnVar.toastNotifier, "Employee record successfully updated");
                     }
                 }
+                Classes.DbFunctions.SetActiveWorkProfiles(EnVar.ActivePeriodId);
+                Classes.DbFunctions.SetActiveSalaries(EnVar.ActivePeriodId);
             }
             catch (Exception err)
             {
@@ -970,7 +990,7 @@ namespace lorvonex
             {
                 using (AppDbContext _context = new AppDbContext())
                 {
-                    switch (win.Relationship)
+                    switch (win.Relationship?.ToUpper())
                     {
                         case "FATHER":
                         case "MOTHER":
@@ -1088,7 +1108,10 @@ namespace lorvonex
                     MessageBox.Show("Previous employee not found.");
                     return;
                 }
+                EmployeeId = nextId;
                 LoadData();
+                LoadRelatives();
+                EnableDisableControls();
             }
         }
 
@@ -1104,6 +1127,10 @@ namespace lorvonex
                     MessageBox.Show("Next employee not found.");
                     return;
                 }
+                EmployeeId = nextId;
+                LoadData();
+                LoadRelatives();
+                EnableDisableControls();
             }
         }
 
