@@ -38,7 +38,7 @@ namespace lorvonex
             {
                 string tempfile = Path.Combine(EnVar.AppTempPath, "empimport_" + Functions.RandomString(5) + ".xlsx");
                 File.Copy(templateFile, tempfile);
-                System.Diagnostics.Process.Start(tempfile);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(tempfile) { UseShellExecute = true });
             }
             else
             {
@@ -359,7 +359,7 @@ namespace lorvonex
                             MiddleName = importDataTable.Rows[i]["mname"].ToString().Length > 100 ? importDataTable.Rows[i]["mname"].ToString().Substring(0, 100) : importDataTable.Rows[i]["mname"].ToString(),
                             LastName = importDataTable.Rows[i]["lname"].ToString(),
                             DisplayName = importDataTable.Rows[i]["fname"].ToString() + " " + (!string.IsNullOrWhiteSpace(importDataTable.Rows[i]["mname"].ToString()) ? importDataTable.Rows[i]["mname"].ToString() + " " : "") + importDataTable.Rows[i]["lname"].ToString(),
-                            Gender = gender,
+                            Gender = gender.ToUpper(),
                             DateOfJoining = doj,
                             DateOfConfirmation = doc,
                             DateOfBirth = dob,
