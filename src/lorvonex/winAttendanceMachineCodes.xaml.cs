@@ -45,6 +45,46 @@ namespace lorvonex
             }
         }
 
+        private void LoadData()
+        {
+            gridItems = new List<GridItem>();
+            gridData.ItemsSource = null;
+            if (cmbLocation.SelectedIndex < 0) return;
+
+            try
+            {
+                int LocationId = (int)cmbLocation.SelectedValue;
+                bool EmptyOnly = chkEmptyOnly.IsChecked == true;
+                using (var db = new AppDbContext())
+                {
+                    gridItems = (from emp in db.Employees
+                                 join wp in db.WorkProfiles on emp.Id equals wp.EmployeeId
+                                 join dep in db.Departments on wp.DepartmentId equals dep.Id into deps
+                                 from dep in deps.DefaultIfEmpty()
+                                 join des in db.Designations on wp.DesignationId equals des.Id into dess
+                                 from des in dess.DefaultIfEmpty()
+                                 where emp.IsActive == true && wp.IsActive == true && wp.LocationId == LocationId
+                                    && (EmptyOnly == false || emp.AttendanceMachineCode == null)
+                                 orderby emp.EmployeeCode
+                                 select new GridItem
+                                 {
+                                     id = emp.Id,
+                                     empcode = emp.EmployeeCode,
+                                     name = emp.DisplayName,
+                                     department = dep.Name,
+                                     designation = des.Name,
+                                     machinecode = emp.AttendanceMachineCode
+                                 }).ToList();
+                }
+                gridData.ItemsSource = gridItems;
+            }
+            catch (Exception ex)
+            {
+                Logger.LogIt("error", "winAttendanceMachineCodes | LoadData | " + ex.Message);
+                MessageBox.Show("An error occurred. \n" + ex.Message.ToString(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
         private void chkEmptyOnly_Click(object sender, RoutedEventArgs e)
         {
             LoadData();

@@ -67,6 +67,49 @@ namespace lorvonex
             public decimal days { get; set; }
         }
 
+        private void btnLoad_Click(object sender, RoutedEventArgs e)
+        {
+            if (this.PeriodId == 0 || this.cmbLocation.SelectedValue == null || this.cmbLeave.SelectedValue == null) return;
+
+            ConfirmReset();
+
+            int LocationId = (int)this.cmbLocation.SelectedValue;
+            int AttendanceId = (int)this.cmbLeave.SelectedValue;
+            using (AppDbContext ctx = new AppDbContext())
+            {
+                this.gridItems = (from emp in ctx.Employees
+                                  join wp in ctx.WorkProfiles on emp.Id equals wp.EmployeeId
+                                  join dep in ctx.Departments on wp.DepartmentId equals dep.Id into deps
+                                  from dep in deps.DefaultIfEmpty()
+                                  join des in ctx.Designations on wp.DesignationId equals des.Id into dess
+                                  from des in dess.DefaultIfEmpty()
+                                  where emp.IsActive == true && wp.IsActive == true && wp.LocationId == LocationId
+                                  orderby emp.EmployeeCode
+                                  select new GridItem
+                                  {
+                                      empid = emp.Id,
+                                      compid = AttendanceId,
+                                      empcode = emp.EmployeeCode,
+                                      empname = emp.DisplayName,
+                                      department = dep.Name,
+                                      designation = des.Name
+                                  }).ToList();
+
+                var summaries = ctx.AttendanceSummaries.Where(a => a.PeriodId == this.PeriodId && a.AttendanceId == AttendanceId).ToList();
+                var corrections = ctx.AttendanceCorrections.Where(a => a.PeriodId == this.PeriodId && a.AttendanceId == AttendanceId).ToList();
+                foreach (GridItem item in this.gridItems)
+                {
+                    item.opening = summaries.Where(a => a.EmployeeId == item.empid).Select(a => a.Opening).FirstOrDefault();
+                    item.days = corrections.Where(a => a.EmployeeId == item.empid).Select(a => a.Days).FirstOrDefault();
+                }
+            }
+            this.dataGrid.ItemsSource = this.gridItems;
+
+            this.btnSave.IsEnabled = false;
+            this.btnReset.IsEnabled = false;
+            this.UnsavedChanges = false;
+        }
+
         private void DataGrid_TextChanged(object sender, TextChangedEventArgs e)
         {
             this.btnSave.IsEnabled = true;

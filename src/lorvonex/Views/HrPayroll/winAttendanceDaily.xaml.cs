@@ -106,6 +106,64 @@ namespace lorvonex
             lblDayOfWeek.Content = Date.DayOfWeek;
         }
 
+        void LoadAttendance()
+        {
+            attData = new List<AttendanceDTO>();
+            gridData.ItemsSource = null;
+            if (period == null) return;
+            if (cmbLocation.SelectedItem == null) return;
+
+            try
+            {
+                int LocationId = ((IdNameDTO)cmbLocation.SelectedItem).id;
+                int DepartmentId = cmbDepartment.SelectedItem == null ? 0 : ((IdNameDTO)cmbDepartment.SelectedItem).id;
+
+                using (var db = new AppDbContext())
+                {
+                    var employees = (from emp in db.Employees
+                                     join wp in db.WorkProfiles on emp.Id equals wp.EmployeeId
+                                     where emp.IsActive == true && wp.IsActive == true && wp.LocationId == LocationId
+                                        && (DepartmentId == 0 || wp.DepartmentId == DepartmentId)
+                                        && emp.DateOfJoining <= Date && (emp.DateOfExit == null || emp.DateOfExit >= Date)
+                                     orderby emp.EmployeeCode
+                                     select new { emp.Id, emp.EmployeeCode, emp.DisplayName }).ToList();
+
+                    bool IsHoliday = db.Holidays.Where(a => a.Date == Date && a.LocationId == LocationId).Count() > 0;
+                    bool IsWeekOff = DbFunctions.IsWeekOff(LocationId, Date);
+
+                    var empIds = employees.Select(a => a.Id).ToList();
+                    var captures = db.AttendanceCaptures.Where(a => a.Date == Date && empIds.Contains(a.EmployeeId)).ToList();
+
+                    foreach (var emp in employees)
+                    {
+                        var att = new AttendanceDTO { empid = emp.Id, empcode = emp.EmployeeCode, name = emp.DisplayName };
+
+                        var capture = captures.Where(a => a.EmployeeId == emp.Id).FirstOrDefault();
+                        if (capture != null)
+                        {
+                            att.att1id = capture.AttendanceId1;
+                            att.att2id = capture.AttendanceId2;
+                        }
+                        else if (IsHoliday && HolidayId > 0)
+                            att.att1id = HolidayId;
+                        else if (IsWeekOff && WeekOffId > 0)
+                            att.att1id = WeekOffId;
+                        else if (DefaultAttId > 0)
+                            att.att1id = DefaultAttId;
+
+                        attData.Add(att);
+                    }
+                }
+
+                gridData.ItemsSource = attData;
+            }
+            catch (Exception ex)
+            {
+                Logger.LogIt("error", "winAttendanceDaily | LoadAttendance | " + ex.Message);
+                MessageBox.Show("An error occurred. \n" + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
         private void btnFirst_Click(object sender, RoutedEventArgs e)
         {
             if (period == null)
