@@ -149,7 +149,7 @@ namespace lorvonex
                         }
                         else
                         {
-                            corr.Days = emp.days;
+                            corr.Days = Math.Round(emp.days, 1);
                             ctx.Entry(corr).State = EntityState.Modified;
                         }
                 }
@@ -183,6 +183,7 @@ namespace lorvonex
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
             ConfirmReset();
+            this.UnsavedChanges = false;
 
             var mainwindow = System.Windows.Application.Current.Windows.OfType<MainWindow>().FirstOrDefault();
             mainwindow.panelMainArea.Children.Clear();
