@@ -394,7 +394,7 @@ namespace lorvonex
                     chkEncash.IsChecked = true;
                     stackEncash1.IsEnabled = true;
                     stackEncash2.IsEnabled = true;
-                    cmbEncashMonth.SelectedValue = att.EncashMonth;
+                    cmbEncashMonth.SelectedValue = (int)att.EncashMonth;
                     numEncash.Text = att.EncashLimit.ToString();
                     foreach (AttendanceEncashComponent enc in dc.AttendanceEncashComponents.Where(a => a.AttendanceId == leaveId))
                     {
@@ -505,7 +505,7 @@ namespace lorvonex
                         return;
                     chkLapse.IsChecked = true;
                     stackLapse1.IsEnabled = true;
-                    cmbLapseMonth.SelectedValue = att.LapseMonth;
+                    cmbLapseMonth.SelectedValue = (int)att.LapseMonth;
                     numLapseAbove.Text = att.LapseAbove.ToString();
                 }
             }

@@ -264,7 +264,7 @@ namespace lorvonex
             if (setting.TextColSeparator == "Comma")
                 colSeparator = ',';
 
-            if (setting.TextColSeparator == "SemiColumn")
+            if (setting.TextColSeparator == "Semicolon")
                 colSeparator = ';';
 
             if (setting.TextColSeparator == "Space")

@@ -49,11 +49,11 @@ namespace lorvonex
             Title = TitleText;
             txtShiftName.Text = ShiftName;
 
-            cmbstarthh.SelectedValue = StartHH;
-            cmbstartmm.SelectedValue = StartMM;
+            cmbstarthh.SelectedValue = (int)StartHH;
+            cmbstartmm.SelectedValue = (int)StartMM;
 
-            cmbendhh.SelectedValue = EndHH;
-            cmbendmm.SelectedValue = EndMM;
+            cmbendhh.SelectedValue = (int)EndHH;
+            cmbendmm.SelectedValue = (int)EndMM;
 
             chkdefault.IsChecked = IsDefault;
 
