@@ -316,7 +316,7 @@ namespace lorvonex
                     return;
                 }
 
-                if(importDataTable.Rows.Count < 2)
+                if(importDataTable.Rows.Count < 1)
                 {
                     importLog.Add("Selected file does not contain any data.");
                     return;
@@ -333,7 +333,7 @@ namespace lorvonex
                     return;
                 }
 
-                for (int i = 2; i < importDataTable.Rows.Count; i++)
+                for (int i = 0; i < importDataTable.Rows.Count; i++)
                 {
                     var EmpCode = importDataTable.Rows[i][0].ToString();
                     
@@ -357,7 +357,7 @@ namespace lorvonex
                                 for (int colIndex = 2; colIndex < importDataTable.Columns.Count; colIndex++)
                                 {
                                     DateTime Date;
-                                    if(!DateTime.TryParse(importDataTable.Rows[0][colIndex].ToString(), out Date))
+                                    if(!DateTime.TryParse(importDataTable.Columns[colIndex].ColumnName, out Date))
                                     {
                                         importLog.Add("Line No. " + i.ToString() + " Date: " + Date.ToString("yyyy/MM/dd") + " skipped. Invalid date header.");
                                         continue;
@@ -379,7 +379,7 @@ namespace lorvonex
                                         importLog.Add("Line No. " + i.ToString() + " Date: " + Date.ToString("yyyy/MM/dd") + " skipped. No attendance found.");
                                         continue;
                                     }
-                                    int _attId1 = 0, _attId2 = 0;
+                                    int _attId1 = 0; int? _attId2 = null;
                                     string _attName1 = "", _attName2 = "";
 
                                     if (AttInput.Contains('/'))

@@ -418,7 +418,7 @@ namespace lorvonex
                     return;
                 }
 
-                if (importDataTable.Rows.Count < 2)
+                if (importDataTable.Rows.Count < 1)
                 {
                     importLog.Add("Selected file does not contain any data.");
                     return;
@@ -437,7 +437,7 @@ namespace lorvonex
                     return;
                 }
 
-                for (int i = 1; i < importDataTable.Rows.Count; i++)
+                for (int i = 0; i < importDataTable.Rows.Count; i++)
                 {
                     if (string.IsNullOrWhiteSpace(importDataTable.Rows[i][0].ToString()))
                     {
@@ -492,7 +492,7 @@ namespace lorvonex
                             datetime = TimeStamp,
                             selected = false,
                             empcode = emp.EmployeeCode,
-                            machinecode = 0,
+                            machinecode = MachineCode,
                             empname = emp.DisplayName,
                             datetimedisplay = TimeStamp.ToString("dd-MM-yyyy HH:mm:ss", System.Globalization.DateTimeFormatInfo.InvariantInfo)
                         });
