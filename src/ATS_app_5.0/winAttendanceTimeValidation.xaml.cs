@@ -386,7 +386,7 @@ namespace lorvonex
             string file = ExportExcel.FromTable(tbl, "Attendance_Records_" + ((DateTime)txtDate.SelectedDate).ToString("yyyyMMdd") + "_" + Functions.RandomString(5));
             if (!string.IsNullOrWhiteSpace(file))
             {
-                System.Diagnostics.Process.Start(file);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(file) { UseShellExecute = true });
             }
         }
 

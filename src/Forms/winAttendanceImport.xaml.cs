@@ -199,7 +199,7 @@ namespace lorvonex
                 }
                 if (System.IO.File.Exists(reportPath))
                 {
-                    System.Diagnostics.Process.Start(reportPath);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(reportPath) { UseShellExecute = true });
                 }
             }
             catch (Exception ex)
@@ -245,7 +245,7 @@ namespace lorvonex
                     foreach (var line in importLog)
                         writer.WriteLine(line);
                 }
-                Process.Start(filename);
+                Process.Start(new ProcessStartInfo(filename) { UseShellExecute = true });
             }
             
         }

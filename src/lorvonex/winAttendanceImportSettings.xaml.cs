@@ -201,7 +201,7 @@ namespace lorvonex
             {
                 try
                 {
-                    System.Diagnostics.Process.Start(filepath);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filepath) { UseShellExecute = true });
                 }
                 catch
                 {

@@ -195,7 +195,7 @@ namespace lorvonex
                         writer.WriteLine(line);
                 }
 
-                System.Diagnostics.Process.Start(filename);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filename) { UseShellExecute = true });
             }
         }
 
