@@ -81,6 +81,43 @@ namespace lorvonex
             btnSave.IsEnabled = false;
         }
 
+        private void LoadData()
+        {
+            employees = new List<EmpDTO>();
+            dataGrid.ItemsSource = null;
+            if (cmbComponent.SelectedValue == null || !txtDate.SelectedDate.HasValue) return;
+
+            int CompId = (int)cmbComponent.SelectedValue;
+            DateTime EffectiveFrom = txtDate.SelectedDate.Value;
+            try
+            {
+                using (AppDbContext db = new AppDbContext())
+                {
+                    var emps = db.Employees.Where(a => a.IsActive == true && (a.DateOfExit == null || a.DateOfExit >= EffectiveFrom)).OrderBy(a => a.EmployeeCode).ToList();
+                    foreach (Employee emp in emps)
+                    {
+                        var wp = db.WorkProfiles.Where(a => a.EmployeeId == emp.Id && a.StartDate <= EffectiveFrom).OrderByDescending(a => a.StartDate).FirstOrDefault();
+                        var salDate = db.Salaries.Where(a => a.EmployeeId == emp.Id && a.StartDate <= EffectiveFrom).OrderByDescending(a => a.StartDate).Select(a => (DateTime?)a.StartDate).FirstOrDefault();
+                        employees.Add(new EmpDTO
+                        {
+                            id = emp.Id,
+                            empcode = emp.EmployeeCode,
+                            empname = emp.DisplayName,
+                            department = wp == null ? "" : db.Departments.Where(a => a.Id == wp.DepartmentId).Select(a => a.Name).FirstOrDefault(),
+                            designation = wp == null ? "" : db.Designations.Where(a => a.Id == wp.DesignationId).Select(a => a.Name).FirstOrDefault(),
+                            amount = db.Salaries.Where(a => a.EmployeeId == emp.Id && a.StartDate == salDate && a.ComponentId == CompId).Select(a => a.Amount).DefaultIfEmpty(0).Sum()
+                        });
+                    }
+                }
+                dataGrid.ItemsSource = employees;
+            }
+            catch (Exception ex)
+            {
+                Classes.Logger.LogIt("error", "winEmployeeSalaryUpdate | LoadData | " + ex.Message);
+                MessageBox.Show("An error occurred. Please try again.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
+        }
+
         private async void btnSave_Click(object sender, RoutedEventArgs e)
         {
             prog1.Value = 0;

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Data.Entity;
+using ToastNotifications.Messages;
 
 namespace lorvonex
 {

@@ -70,6 +70,41 @@ namespace lorvonex
             UnsavedChanges = true;
         }
 
+        private void btnLoad_Click(object sender, RoutedEventArgs e)
+        {
+            gridItems = new List<GridItem>();
+            dataGrid.ItemsSource = null;
+            btnSave.IsEnabled = false;
+            btnReset.IsEnabled = false;
+            UnsavedChanges = false;
+            if (period == null || cmblocation.SelectedValue == null || cmbSalComp.SelectedValue == null) return;
+
+            int LocationId = (int)cmblocation.SelectedValue;
+            int ComponentId = (int)cmbSalComp.SelectedValue;
+
+            using (var db = new AppDbContext())
+            {
+                var emps = db.Employees.Where(a => a.IsActive == true && a.DateOfJoining <= period.DateEnd && (a.DateOfExit == null || a.DateOfExit >= period.DateStart)).OrderBy(a => a.EmployeeCode).ToList();
+                foreach (var emp in emps)
+                {
+                    var wp = db.WorkProfiles.Where(a => a.EmployeeId == emp.Id && a.StartDate <= period.DateEnd).OrderByDescending(a => a.StartDate).FirstOrDefault();
+                    if (wp == null || wp.LocationId != LocationId) continue;
+                    var rec = db.SalaryCaptures.Where(a => a.PeriodId == period.Id && a.ComponentId == ComponentId && a.EmployeeId == emp.Id).FirstOrDefault();
+                    gridItems.Add(new GridItem
+                    {
+                        empid = emp.Id,
+                        compid = ComponentId,
+                        empcode = emp.EmployeeCode,
+                        empname = emp.DisplayName,
+                        department = db.Departments.Where(a => a.Id == wp.DepartmentId).Select(a => a.Name).FirstOrDefault(),
+                        designation = db.Designations.Where(a => a.Id == wp.DesignationId).Select(a => a.Name).FirstOrDefault(),
+                        units = rec == null ? 0 : rec.Units
+                    });
+                }
+            }
+            dataGrid.ItemsSource = gridItems;
+        }
+
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
             if (gridItems == null || gridItems.Count == 0)

@@ -73,6 +73,41 @@ namespace lorvonex
             this.UnsavedChanges = true;
         }
 
+        private void btnLoad_Click(object sender, RoutedEventArgs e)
+        {
+            this.gridItems = new List<GridItem>();
+            this.dataGrid.ItemsSource = null;
+            this.btnSave.IsEnabled = false;
+            this.btnReset.IsEnabled = false;
+            this.UnsavedChanges = false;
+            if (this.period == null || this.cmblocation.SelectedValue == null || this.cmbDeduction.SelectedValue == null) return;
+
+            int LocationId = (int)this.cmblocation.SelectedValue;
+            int DeductionId = (int)this.cmbDeduction.SelectedValue;
+
+            using (AppDbContext ctx = new AppDbContext())
+            {
+                List<Employee> emps = ctx.Employees.Where(a => a.IsActive == true && a.DateOfJoining <= this.period.DateEnd && (a.DateOfExit == null || a.DateOfExit >= this.period.DateStart)).OrderBy(a => a.EmployeeCode).ToList();
+                foreach (Employee emp in emps)
+                {
+                    WorkProfile wp = ctx.WorkProfiles.Where(a => a.EmployeeId == emp.Id && a.StartDate <= this.period.DateEnd).OrderByDescending(a => a.StartDate).FirstOrDefault();
+                    if (wp == null || wp.LocationId != LocationId) continue;
+                    DeductionCapture dc = ctx.DeductionCaptures.Where(a => a.PeriodId == this.period.Id && a.DeductionId == DeductionId && a.EmployeeId == emp.Id).FirstOrDefault();
+                    this.gridItems.Add(new GridItem()
+                    {
+                        empid = emp.Id,
+                        dedid = DeductionId,
+                        empcode = emp.EmployeeCode,
+                        empname = emp.DisplayName,
+                        department = ctx.Departments.Where(a => a.Id == wp.DepartmentId).Select(a => a.Name).FirstOrDefault(),
+                        designation = ctx.Designations.Where(a => a.Id == wp.DesignationId).Select(a => a.Name).FirstOrDefault(),
+                        amount = dc == null ? 0 : dc.Amount
+                    });
+                }
+            }
+            this.dataGrid.ItemsSource = this.gridItems;
+        }
+
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
             if (this.gridItems == null || this.gridItems.Count == 0)
