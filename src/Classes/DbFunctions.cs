@@ -326,6 +326,32 @@ namespace lorvonex.Classes
             }
         }
 
+        /// <summary>
+        /// Starts the employee's salary at a new date from the salary before it, so that the date holds every component.
+        /// Does nothing if the date already holds salary rows.
+        /// </summary>
+        public static void CarrySalaryForward(int EmployeeId, DateTime StartDate)
+        {
+            try
+            {
+                using (AppDbContext _context = new AppDbContext())
+                {
+                    if (_context.Salaries.Where(a => a.EmployeeId == EmployeeId && a.StartDate == StartDate).Count() > 0) return;
+                    var prevDate = _context.Salaries.Where(a => a.EmployeeId == EmployeeId && a.StartDate < StartDate).OrderByDescending(a => a.StartDate).Select(a => (DateTime?)a.StartDate).FirstOrDefault();
+                    if (prevDate == null) return;
+                    foreach (var sal in _context.Salaries.Where(a => a.EmployeeId == EmployeeId && a.StartDate == prevDate.Value).ToList())
+                    {
+                        _context.Salaries.Add(new Salary { EmployeeId = EmployeeId, StartDate = StartDate, ComponentId = sal.ComponentId, Amount = sal.Amount, IsActive = sal.IsActive });
+                    }
+                    _context.SaveChanges();
+                }
+            }
+            catch (Exception ex)
+            {
+                Logger.LogIt("error", "DbFunctions | CarrySalaryForward() | " + ex.Message);
+            }
+        }
+
         private static void SetActiveSalary(int EmployeeId, DateTime StartDate, bool IsActive)
         {
             try

@@ -169,6 +169,7 @@ namespace lorvonex
                 int nrow = 1;
                 foreach (EmpDTO emp in employees)
                 {
+                    Classes.DbFunctions.CarrySalaryForward(emp.id, EffectiveFrom);
                     using (AppDbContext db = new AppDbContext())
                     {
                         var salary = (from a in db.Salaries
@@ -196,6 +197,7 @@ namespace lorvonex
                     }
                     nrow++;
                 }
+                Classes.DbFunctions.SetActiveSalaries(Classes.EnVar.ActivePeriodId);
             }
             catch (Exception ex)
             {
