@@ -196,13 +196,14 @@ namespace lorvonex
             int CopyPeriodId = wdp.PeriodId;
 
             int ComponentId = gridItems.First().compid;
+            bool IsArrear = chkArrears.IsChecked == true;
             List<int> EmpIds = gridItems.Select(a => a.empid).Distinct().ToList();
 
             try
             {
                 using (AppDbContext db = new AppDbContext())
                 {
-                    var pccs = db.SalaryCaptures.Where(a => a.PeriodId == CopyPeriodId && a.ComponentId == ComponentId && EmpIds.Contains(a.EmployeeId)).Select(sc => new { empid = sc.EmployeeId, rate = sc.Rate }).ToList();
+                    var pccs = db.SalaryCaptures.Where(a => a.PeriodId == CopyPeriodId && a.ComponentId == ComponentId && a.IsArrear == IsArrear && EmpIds.Contains(a.EmployeeId)).Select(sc => new { empid = sc.EmployeeId, rate = sc.Rate }).ToList();
 
                     int cnt = 0;
                     foreach (GridItem item in gridItems)

@@ -126,6 +126,7 @@ namespace lorvonex
                         return;
                     }
 
+                    db.LoanDeductions.RemoveRange(db.LoanDeductions.Where(a => a.LoanId == loan.Id));
                     db.Loans.Remove(loan);
                     db.SaveChanges();
                     LoadData();

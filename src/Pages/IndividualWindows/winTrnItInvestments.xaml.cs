@@ -50,8 +50,8 @@ namespace lorvonex
                         MessageBox.Show("No active period is set. Please set an active period and try again.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;
                     }
-                    int fyEndYear = activePeriod.DateEnd.Year;
-                    if (activePeriod.DateEnd.Month > 3) fyEndYear--;
+                    int fyEndYear = activePeriod.DateStart.Year;
+                    if (activePeriod.DateStart.Month > 3) fyEndYear++;
                     fyEndDate = new DateTime(fyEndYear, 3, 31);
                     foreach (IncomeTaxDeductionLimit limit in db.IncomeTaxDeductionLimits)
                     {
