@@ -139,7 +139,7 @@ namespace lorvonex
                 }
 
 
-                schedule.Add(new LoanScheduleDTO { _date = _paydt, date = _paydt.ToString("dd/MM/yyyy"), principal = pAmt, interest = Math.Round(pInt,2), installment = Math.Round(pAmt + pInt,2), balance = bal });
+                schedule.Add(new LoanScheduleDTO { _date = _paydt, date = _paydt.ToString("dd/MM/yyyy"), principal = pAmt, interest = Math.Round(pInt,2), installment = Math.Round(pAmt + pInt,2), balance = bal - pAmt });
 
                 bal = bal - pAmt;
             }

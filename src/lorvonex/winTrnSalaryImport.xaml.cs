@@ -258,6 +258,7 @@ namespace lorvonex
 
                     }
 
+                    if (importDataTable.Rows[i]["result"].ToString().StartsWith("Error")) continue;
                     importDataTable.Rows[i]["result"] = "OK: Ready to import";
 
                     if (!SaveRecords) continue;

@@ -225,7 +225,6 @@ namespace lorvonex
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
-            ConfirmReset();
             MainWindow main = Application.Current.Windows.OfType<MainWindow>().FirstOrDefault();
             main.panelMainArea.Children.Clear();
         }

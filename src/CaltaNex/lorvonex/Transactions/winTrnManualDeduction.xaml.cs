@@ -246,7 +246,6 @@ namespace lorvonex
 
         private void btnClose_Click(object sender, RoutedEventArgs e)
         {
-            ConfirmReset();
             var mainwindow = System.Windows.Application.Current.Windows.OfType<MainWindow>().FirstOrDefault();
             mainwindow.panelMainArea.Children.Clear();
         }
