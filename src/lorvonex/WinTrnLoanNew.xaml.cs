@@ -201,7 +201,7 @@ namespace lorvonex
                     string xlFilePath = ExportExcel.FromDataGrid(LoanDeductionGrid, "Loan_Schedule_" + Functions.RandomString(5), "#,##0.00");
                     if (!string.IsNullOrWhiteSpace(xlFilePath))
                     {
-                        Process.Start(xlFilePath);
+                        Process.Start(new ProcessStartInfo(xlFilePath) { UseShellExecute = true });
                     }
                 }
 

@@ -100,7 +100,7 @@ namespace lorvonex
                     wb.Write(file);
                 }
 
-                if (File.Exists(fileName)) Process.Start(fileName); ;
+                if (File.Exists(fileName)) Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true }); ;
             }
             catch (Exception ex)
             {
