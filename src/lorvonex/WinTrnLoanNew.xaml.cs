@@ -139,7 +139,7 @@ namespace lorvonex
                 }
 
 
-                schedule.Add(new LoanScheduleDTO { _date = _paydt, date = _paydt.ToString("dd/MM/yyyy"), principal = pAmt, interest = Math.Round(pInt,2), installment = Math.Round(pAmt + pInt,2), balance = bal });
+                schedule.Add(new LoanScheduleDTO { _date = _paydt, date = _paydt.ToString("dd/MM/yyyy"), principal = pAmt, interest = Math.Round(pInt,2), installment = Math.Round(pAmt + pInt,2), balance = bal - pAmt });
 
                 bal = bal - pAmt;
             }
@@ -201,7 +201,7 @@ namespace lorvonex
                     string xlFilePath = ExportExcel.FromDataGrid(LoanDeductionGrid, "Loan_Schedule_" + Functions.RandomString(5), "#,##0.00");
                     if (!string.IsNullOrWhiteSpace(xlFilePath))
                     {
-                        Process.Start(xlFilePath);
+                        Process.Start(new ProcessStartInfo(xlFilePath) { UseShellExecute = true });
                     }
                 }
 

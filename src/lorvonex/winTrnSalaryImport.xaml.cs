@@ -100,7 +100,7 @@ namespace lorvonex
                     wb.Write(file);
                 }
 
-                if (File.Exists(fileName)) Process.Start(fileName); ;
+                if (File.Exists(fileName)) Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true }); ;
             }
             catch (Exception ex)
             {
@@ -258,6 +258,7 @@ namespace lorvonex
 
                     }
 
+                    if (importDataTable.Rows[i]["result"].ToString().StartsWith("Error")) continue;
                     importDataTable.Rows[i]["result"] = "OK: Ready to import";
 
                     if (!SaveRecords) continue;
