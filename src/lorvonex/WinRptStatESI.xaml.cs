@@ -1,6 +1,5 @@
 using NPOI.SS.Formula.Functions;
 using lorvonex.Classes;
-using lorvonex.Masters;
 using lorvonex.Models;
 using System;
 using System.Collections.Generic;
@@ -158,11 +157,11 @@ namespace lorvonex
 
             if (isReturn)
             {
-                dt = returnItems.ConvertToDataTable<ReturnDTO>();
+                dt = Functions.ConvertToDataTable(returnItems);
             }
             else
             {
-                dt = dataItems.ConvertToDataTable<DataDTO>();
+                dt = Functions.ConvertToDataTable(dataItems);
             }            
 
             string xlFilePath = ExportExcel.FromTable(dt, "ESI_Return_" + period.Name + "_" + Functions.RandomString(5));

@@ -141,6 +141,170 @@ namespace lorvonex
             }
         }
 
+        //Generate
+        private void btnGenerate_Click(object sender, RoutedEventArgs e)
+        {
+            if (period == null) return;
+
+            try
+            {
+                gridData.ItemsSource = null;
+                table = new DataTable();
+                SalComps = new List<CompDedDTO>();
+                SalDeds = new List<CompDedDTO>();
+
+                using (var db = new AppDbContext())
+                {
+                    var summaries = db.MonthSummaries.Where(a => a.PeriodId == period.Id).ToList();
+                    var lines = db.MonthSalaries.Where(a => a.PeriodId == period.Id).ToList();
+                    var locations = db.Locations.ToDictionary(a => a.Id, a => a.Name);
+                    var costcenters = db.CostCenters.ToDictionary(a => a.Id, a => a.Name);
+                    var departments = db.Departments.ToDictionary(a => a.Id, a => a.Name);
+                    var designations = db.Designations.ToDictionary(a => a.Id, a => a.Name);
+                    string NameOf(Dictionary<int, string> names, int? id) => id != null && names.ContainsKey((int)id) ? names[(int)id] : "";
+
+                    //Employees of the period with the work profile and the salary in force
+                    var emps = new List<EmpInfo>();
+                    var fixeds = new Dictionary<int, List<Salary>>();
+                    foreach (var ms in summaries)
+                    {
+                        var emp = db.Employees.Find(ms.EmployeeId);
+                        if (emp == null) continue;
+                        var wp = db.WorkProfiles.Where(a => a.EmployeeId == emp.Id && a.StartDate <= period.DateEnd).OrderByDescending(a => a.StartDate).FirstOrDefault();
+                        emps.Add(new EmpInfo
+                        {
+                            empid = emp.Id,
+                            empcode = emp.EmployeeCode,
+                            empname = emp.DisplayName,
+                            dob = emp.DateOfBirth,
+                            doj = emp.DateOfJoining,
+                            doe = emp.DateOfExit,
+                            location = NameOf(locations, wp?.LocationId),
+                            costcenter = NameOf(costcenters, wp?.CostCenterId),
+                            department = NameOf(departments, wp?.DepartmentId),
+                            designation = NameOf(designations, wp?.DesignationId),
+                            esino = emp.EsiNo,
+                            uan = emp.Uan,
+                            pan = emp.Pan
+                        });
+                        var salaries = db.Salaries.Where(a => a.EmployeeId == emp.Id && a.StartDate <= period.DateEnd).ToList();
+                        var salstart = salaries.Select(a => a.StartDate).DefaultIfEmpty().Max();
+                        fixeds[emp.Id] = salaries.Where(a => a.StartDate == salstart).ToList();
+                    }
+
+                    //Components and deductions paid in the period or in the fixed salaries
+                    var compids = lines.Where(a => a.ComponentId != null).Select(a => (int)a.ComponentId)
+                        .Union(fixeds.Values.SelectMany(a => a).Select(a => a.ComponentId)).ToList();
+                    var dedids = lines.Where(a => a.DeductionId != null).Select(a => (int)a.DeductionId).Distinct().ToList();
+                    SalComps = db.Components.Where(a => compids.Contains(a.Id)).OrderBy(a => a.SortId).ThenBy(a => a.Name)
+                        .Select(a => new CompDedDTO { id = a.Id, cdtype = a.CompType, alias = a.Alias, name = a.Name }).ToList();
+                    SalDeds = db.Deductions.Where(a => dedids.Contains(a.Id)).OrderBy(a => a.SortId).ThenBy(a => a.Name)
+                        .Select(a => new CompDedDTO { id = a.Id, cdtype = a.DedType, alias = a.Alias, name = a.Name }).ToList();
+
+                    //Columns: Caption is the header, Prefix "x" a right aligned column
+                    void AddColumn(string name, string caption, Type type)
+                    {
+                        var dc = table.Columns.Add(name, type);
+                        dc.Caption = caption;
+                        if (type == typeof(decimal)) dc.Prefix = "x";
+                    }
+                    AddColumn("empcode", "Code", typeof(string));
+                    AddColumn("empname", "Name", typeof(string));
+                    AddColumn("location", "Location", typeof(string));
+                    AddColumn("costcenter", "Cost Center", typeof(string));
+                    AddColumn("department", "Department", typeof(string));
+                    AddColumn("designation", "Designation", typeof(string));
+                    AddColumn("dob", "DOB", typeof(string));
+                    AddColumn("doj", "DOJ", typeof(string));
+                    AddColumn("doe", "DOE", typeof(string));
+                    AddColumn("esino", "ESI No.", typeof(string));
+                    AddColumn("uan", "UAN", typeof(string));
+                    AddColumn("pan", "PAN", typeof(string));
+                    AddColumn("totaldays", "Total Days", typeof(decimal));
+                    AddColumn("presents", "Presents", typeof(decimal));
+                    AddColumn("absents", "Absents", typeof(decimal));
+                    AddColumn("weekoffs", "Week Offs", typeof(decimal));
+                    AddColumn("paidleaves", "Paid Leaves", typeof(decimal));
+                    AddColumn("unpaidleaves", "Unpaid Leaves", typeof(decimal));
+                    AddColumn("paiddays", "Paid Days", typeof(decimal));
+                    AddColumn("unpaiddays", "Unpaid Days", typeof(decimal));
+                    foreach (CompDedDTO c in SalComps)
+                    {
+                        AddColumn("comp_fixed_" + c.id.ToString(), c.alias + " Fixed", typeof(decimal));
+                        AddColumn("comp_units_" + c.id.ToString(), c.alias + " Units", typeof(decimal));
+                        AddColumn("comp_earned_" + c.id.ToString(), c.alias, typeof(decimal));
+                    }
+                    foreach (CompDedDTO d in SalDeds)
+                        AddColumn("ded_" + d.id.ToString(), d.alias, typeof(decimal));
+                    AddColumn("salgross", "Gross", typeof(decimal));
+                    AddColumn("salearned", "Earned", typeof(decimal));
+                    AddColumn("salded", "Deductions", typeof(decimal));
+                    AddColumn("salnet", "Net", typeof(decimal));
+
+                    //Rows
+                    prog1.Maximum = Math.Max(emps.Count, 1);
+                    prog1.Value = 0;
+                    foreach (EmpInfo ei in emps.OrderBy(a => a.empcode))
+                    {
+                        var ms = summaries.First(a => a.EmployeeId == ei.empid);
+                        var emplines = lines.Where(a => a.EmployeeId == ei.empid).ToList();
+                        DataRow row = table.NewRow();
+                        row["empcode"] = ei.empcode;
+                        row["empname"] = ei.empname;
+                        row["location"] = ei.location;
+                        row["costcenter"] = ei.costcenter;
+                        row["department"] = ei.department;
+                        row["designation"] = ei.designation;
+                        row["dob"] = ei.dob.ToString("dd/MM/yyyy", System.Globalization.DateTimeFormatInfo.InvariantInfo);
+                        row["doj"] = ei.doj.ToString("dd/MM/yyyy", System.Globalization.DateTimeFormatInfo.InvariantInfo);
+                        row["doe"] = ei.doe != null ? ei.doe.Value.ToString("dd/MM/yyyy", System.Globalization.DateTimeFormatInfo.InvariantInfo) : "";
+                        row["esino"] = ei.esino;
+                        row["uan"] = ei.uan;
+                        row["pan"] = ei.pan;
+                        row["totaldays"] = ms.TotalDays;
+                        row["presents"] = ms.Presents;
+                        row["absents"] = ms.Absents;
+                        row["weekoffs"] = ms.WeekOffs;
+                        row["paidleaves"] = ms.PaidLeaves;
+                        row["unpaidleaves"] = ms.UnpaidLeaves;
+                        row["paiddays"] = ms.PaidDays;
+                        row["unpaiddays"] = ms.UnpaidDays;
+
+                        decimal gross = 0, earned = 0, ded = 0;
+                        foreach (CompDedDTO c in SalComps)
+                        {
+                            var fixedamt = fixeds[ei.empid].Where(a => a.ComponentId == c.id).Sum(a => a.Amount);
+                            var earnedamt = emplines.Where(a => a.ComponentId == c.id).Sum(a => a.Amount);
+                            row["comp_fixed_" + c.id.ToString()] = fixedamt;
+                            row["comp_units_" + c.id.ToString()] = emplines.Where(a => a.ComponentId == c.id).Sum(a => a.Units);
+                            row["comp_earned_" + c.id.ToString()] = earnedamt;
+                            gross += fixedamt;
+                            earned += earnedamt;
+                        }
+                        foreach (CompDedDTO d in SalDeds)
+                        {
+                            var dedamt = emplines.Where(a => a.DeductionId == d.id).Sum(a => a.Amount);
+                            row["ded_" + d.id.ToString()] = dedamt;
+                            ded += dedamt;
+                        }
+                        row["salgross"] = gross;
+                        row["salearned"] = earned;
+                        row["salded"] = ded;
+                        row["salnet"] = earned - ded;
+                        table.Rows.Add(row);
+                        prog1.Value++;
+                    }
+                }
+
+                gridData.ItemsSource = table.DefaultView;
+            }
+            catch (Exception ex)
+            {
+                Logger.LogIt("error", "winRptSalaryRegister | btnGenerate_Click | " + ex.Message);
+                MessageBox.Show("A problem occurred.\n" + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+
         //Export Excel
         private void btnExcel_Click(object sender, RoutedEventArgs e)
         {
