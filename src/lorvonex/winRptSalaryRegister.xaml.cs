@@ -420,7 +420,7 @@ namespace lorvonex
             var deds = "";
             foreach (DataColumn dc in table.Columns)
             {
-                if (dc.ColumnName.Contains("comp_fixed_"))
+                if (dc.ColumnName.Contains("comp_earned_"))
                 {
                     compsfixed += dc.Caption + "\n";
                     comps += dc.Caption + "\n";
