@@ -149,7 +149,7 @@ namespace lorvonex
         private void Export()
         {
             var table = Functions.ConvertToDataTable(dataItems);
-            string file = ExportExcel.FromTable(table, "PF_Summary_" + period.Name + "_" + Functions.RandomString(5));
+            string file = ExportExcel.FromTable(table, "IT_Summary_" + period.Name + "_" + Functions.RandomString(5));
             if (!String.IsNullOrEmpty(file))
             {
                 System.Diagnostics.Process.Start(file);
