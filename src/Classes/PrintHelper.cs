@@ -527,7 +527,7 @@ namespace lorvonex.Classes
                     }
 
                     // last row
-                    if (DataLineNo == DataRows.Count - 1 && PrintPageNo)
+                    if (DataLineNo == DataRows.Count - 1 && PrintPageNo && !row.pageBreak)
                     {
                         AddPdfFooter(writer, "PAGE NO. " + PageNo.ToString(), doc.LeftMargin * 2, doc.BottomMargin, fontFooter, 8, new iTextSharp.text.BaseColor(50, 50, 50));
                         AddPdfFooter(writer, "GENERATED WITH RUNTIME PAYROLL", doc.PageSize.Width - 185, doc.BottomMargin, fontFooter, 8, new iTextSharp.text.BaseColor(150, 150, 150));

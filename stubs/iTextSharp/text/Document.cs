@@ -71,10 +71,12 @@ namespace iTextSharp.text
             pageHasContent = true;
         }
 
+        // Like iText, leaves out a last page that nothing was put on (e.g. after a closing page break).
         public void CloseDocument()
         {
             Graphics?.Dispose();
             Graphics = null;
+            if (!pageHasContent && pdf.PageCount > 1) pdf.Pages.Remove(page);
             pdf.Save(Output, true);
         }
 
