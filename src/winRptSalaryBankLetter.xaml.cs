@@ -124,7 +124,7 @@ namespace lorvonex
 
             if (!String.IsNullOrEmpty(filepath))
             {
-                System.Diagnostics.Process.Start(filepath);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filepath) { UseShellExecute = true });
             }
             else
             {

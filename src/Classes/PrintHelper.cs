@@ -114,6 +114,7 @@ namespace lorvonex.Classes
                 {
                     System.Diagnostics.Process p = new System.Diagnostics.Process();
                     p.StartInfo = new System.Diagnostics.ProcessStartInfo(filepath);
+                    p.StartInfo.UseShellExecute = true;
                     p.Start();
                 }
             }
@@ -133,6 +134,7 @@ namespace lorvonex.Classes
                     {
                         System.Diagnostics.Process p = new System.Diagnostics.Process();
                         p.StartInfo = new System.Diagnostics.ProcessStartInfo(FilePath);
+                        p.StartInfo.UseShellExecute = true;
                         p.Start();
                     }
                 }
@@ -146,6 +148,7 @@ namespace lorvonex.Classes
                 {
                     System.Diagnostics.Process p = new System.Diagnostics.Process();
                     p.StartInfo = new System.Diagnostics.ProcessStartInfo(filepath);
+                    p.StartInfo.UseShellExecute = true;
                     p.Start();
                 }
             }

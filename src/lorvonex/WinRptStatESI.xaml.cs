@@ -167,7 +167,7 @@ namespace lorvonex
             string xlFilePath = ExportExcel.FromTable(dt, "ESI_Return_" + period.Name + "_" + Functions.RandomString(5));
             if (!string.IsNullOrEmpty(xlFilePath))
             {
-                Process.Start(xlFilePath);
+                Process.Start(new ProcessStartInfo(xlFilePath) { UseShellExecute = true });
             }
             else
             {

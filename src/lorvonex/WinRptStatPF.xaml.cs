@@ -148,7 +148,7 @@ namespace lorvonex
             var filepath = ExportExcel.FromTable(dataTable, "PF_Summary_" + period.Name + "_" + Functions.RandomString(5));
             if (!string.IsNullOrEmpty(filepath))
             {
-                System.Diagnostics.Process.Start(filepath);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filepath) { UseShellExecute = true });
             }
             else
             {
@@ -178,7 +178,7 @@ namespace lorvonex
                 }
                 file.Close();
                 file.Dispose();
-                System.Diagnostics.Process.Start(filepath);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filepath) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

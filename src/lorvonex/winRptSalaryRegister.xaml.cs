@@ -315,7 +315,7 @@ namespace lorvonex
             }
 
             var filepath = ExportExcel.FromDataGrid(gridData, "Salary_Register_" + period.Name, "#,##0.00");
-            if (!String.IsNullOrEmpty(filepath)) System.Diagnostics.Process.Start(filepath);
+            if (!String.IsNullOrEmpty(filepath)) System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filepath) { UseShellExecute = true });
             else MessageBox.Show("Unable to generate report. Please try again.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
         }
 

@@ -156,7 +156,7 @@ namespace lorvonex
             string file = Classes.ExportExcel.FromTable(dt, "PF_Arrears_Summary_" + period.Name + "_" + Classes.Functions.RandomString(5));
             if (!string.IsNullOrEmpty(file))
             {
-                Process.Start(file);
+                Process.Start(new ProcessStartInfo(file) { UseShellExecute = true });
             }
             else
             {
@@ -184,7 +184,7 @@ namespace lorvonex
                 }
                 writer.Close();
                 writer.Dispose();
-                Process.Start(myfile);
+                Process.Start(new ProcessStartInfo(myfile) { UseShellExecute = true });
             }
             catch (Exception ex)
             {

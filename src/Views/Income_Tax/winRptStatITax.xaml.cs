@@ -152,7 +152,7 @@ namespace lorvonex
             string file = ExportExcel.FromTable(table, "IT_Summary_" + period.Name + "_" + Functions.RandomString(5));
             if (!String.IsNullOrEmpty(file))
             {
-                System.Diagnostics.Process.Start(file);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(file) { UseShellExecute = true });
             }
             else
             {

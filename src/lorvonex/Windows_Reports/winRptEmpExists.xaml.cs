@@ -154,7 +154,7 @@ namespace lorvonex
             string FilePath = ExportExcel.FromTable(dt, "Employee_Exit_Report_" + period.Name + "_" + Functions.RandomString(5));
             if (!string.IsNullOrEmpty(FilePath))
             {
-                System.Diagnostics.Process.Start(FilePath);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(FilePath) { UseShellExecute = true });
             }
             else
             {
