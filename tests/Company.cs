@@ -19,9 +19,10 @@ namespace lorvonex.Tests
             EnVar.loginuser = new User { Username = "admin" };
             try
             {
-                // Off xunit's synchronization context, which would wait for the async void GenerateListOfCompanies forever.
-                Task.Run(() => Assert.True(DbOperations.CreateNewCompany(name, "Line 1", "Line 2", "Bengaluru", "Karnataka",
-                    new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), out string message), message)).GetAwaiter().GetResult();
+                // Off xunit's synchronization context, which would wait for the async void GenerateListOfCompanies forever;
+                // on a thread of its own (LongRunning), since waiting on a Task.Run task may run it inline on the test's thread.
+                Task.Factory.StartNew(() => Assert.True(DbOperations.CreateNewCompany(name, "Line 1", "Line 2", "Bengaluru", "Karnataka",
+                    new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), out string message), message), TaskCreationOptions.LongRunning).GetAwaiter().GetResult();
             }
             // CreateNewCompany ends with GenerateListOfCompanies, whose error path names MessageBox: on Linux that
             // method cannot be compiled (no PresentationFramework) once the company file is already complete.
