@@ -114,6 +114,7 @@ namespace lorvonex.Classes
                 {
                     System.Diagnostics.Process p = new System.Diagnostics.Process();
                     p.StartInfo = new System.Diagnostics.ProcessStartInfo(filepath);
+                    p.StartInfo.UseShellExecute = true;
                     p.Start();
                 }
             }
@@ -133,6 +134,7 @@ namespace lorvonex.Classes
                     {
                         System.Diagnostics.Process p = new System.Diagnostics.Process();
                         p.StartInfo = new System.Diagnostics.ProcessStartInfo(FilePath);
+                        p.StartInfo.UseShellExecute = true;
                         p.Start();
                     }
                 }
@@ -146,6 +148,7 @@ namespace lorvonex.Classes
                 {
                     System.Diagnostics.Process p = new System.Diagnostics.Process();
                     p.StartInfo = new System.Diagnostics.ProcessStartInfo(filepath);
+                    p.StartInfo.UseShellExecute = true;
                     p.Start();
                 }
             }
@@ -527,7 +530,7 @@ namespace lorvonex.Classes
                     }
 
                     // last row
-                    if (DataLineNo == DataRows.Count - 1 && PrintPageNo)
+                    if (DataLineNo == DataRows.Count - 1 && PrintPageNo && !row.pageBreak)
                     {
                         AddPdfFooter(writer, "PAGE NO. " + PageNo.ToString(), doc.LeftMargin * 2, doc.BottomMargin, fontFooter, 8, new iTextSharp.text.BaseColor(50, 50, 50));
                         AddPdfFooter(writer, "GENERATED WITH RUNTIME PAYROLL", doc.PageSize.Width - 185, doc.BottomMargin, fontFooter, 8, new iTextSharp.text.BaseColor(150, 150, 150));
