@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using lorvonex.Classes;
 using lorvonex.Models;
@@ -17,15 +18,19 @@ namespace lorvonex.Tests
         {
             EnVar.AppDataPath = Directory.CreateTempSubdirectory("lorvonex").FullName;
             EnVar.loginuser = new User { Username = "admin" };
+            SynchronizationContext context = SynchronizationContext.Current;
             try
             {
                 // Off xunit's synchronization context, which would wait for the async void GenerateListOfCompanies forever.
-                Task.Run(() => Assert.True(DbOperations.CreateNewCompany(name, "Line 1", "Line 2", "Bengaluru", "Karnataka",
-                    new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), out string message), message)).GetAwaiter().GetResult();
+                // (Task.Run alone is not enough: a busy thread pool lets the wait run the task inline on this thread.)
+                SynchronizationContext.SetSynchronizationContext(null);
+                Assert.True(DbOperations.CreateNewCompany(name, "Line 1", "Line 2", "Bengaluru", "Karnataka",
+                    new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), out string message), message);
             }
             // CreateNewCompany ends with GenerateListOfCompanies, whose error path names MessageBox: on Linux that
             // method cannot be compiled (no PresentationFramework) once the company file is already complete.
             catch (FileNotFoundException ex) when (ex.FileName != null && ex.FileName.StartsWith("PresentationFramework")) { }
+            finally { SynchronizationContext.SetSynchronizationContext(context); }
         }
     }
 }
