@@ -289,6 +289,7 @@ namespace lorvonex.Classes
                 if (response.StatusCode == System.Net.HttpStatusCode.OK)
                 {
                     SaveLoginTicket(ticket);  //this will reset the counter
+                    EnVar.LoginTicket = ticket;
                     result.success = true;
                 }
                 else
@@ -314,6 +315,7 @@ namespace lorvonex.Classes
             {
                 if(GetDaysSinceLastTicketCheck()<45)
                 {
+                    EnVar.LoginTicket = ticket;
                     result.success = true;
                 }
                 else
@@ -381,9 +383,6 @@ namespace lorvonex.Classes
 
                 EnVar.ValidTill = dto.validtill;
                 EnVar.IsTrial = dto.istrial;
-
-                result.success = true;
-                result.message = "";
             }
             catch(Exception ex)
             {
