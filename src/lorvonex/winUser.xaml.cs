@@ -177,6 +177,7 @@ namespace lorvonex
                     user.Password = hashpassword;
                     db.Entry(user).State = EntityState.Modified;
                     db.SaveChanges();
+                    if (user.Id == EnVar.loginuser.Id) { EnVar.loginuser.Salt = user.Salt; EnVar.loginuser.Password = hashpassword; }
 
                     EnVar.toastNotifier.ShowInformation("User password successfully resetted");
                 }

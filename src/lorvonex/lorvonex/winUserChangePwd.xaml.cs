@@ -75,6 +75,8 @@ namespace lorvonex
                     userrow.Password = _newhashedpassword;
                     db.Entry(userrow).State = System.Data.Entity.EntityState.Modified;
                     db.SaveChanges();
+                    EnVar.loginuser.Salt = _salt;
+                    EnVar.loginuser.Password = _newhashedpassword;
                     MessageBox.Show("Password successfully updated!", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
                     this.Close();
                 }
