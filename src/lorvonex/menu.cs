@@ -515,7 +515,7 @@ namespace lorvonex
 
         private void BtnHelpOnline_Click(object sender, RoutedEventArgs e)
         {
-            Process.Start("https://www.payroll-vendor.example/docs/index/payroll-desktop");
+            Process.Start(new ProcessStartInfo("https://www.payroll-vendor.example/docs/index/payroll-desktop") { UseShellExecute = true });
         }
 
 
