@@ -155,6 +155,8 @@ namespace lorvonex
                             else
                                 CompanyName = "Demo Company";
 
+                            LoginUser.LastLogin = DateTime.Now;
+                            db.SaveChanges();
                             Result = true;
                         }
                         else
@@ -181,6 +183,7 @@ namespace lorvonex
                 EnVar.CompanyName = CompanyName;
 
                 MainWindow win = new MainWindow();
+                Application.Current.MainWindow = win;  //toasts are placed on the main window
 
                 //Set the menu items accordingly
                 if (!LoginUser.IsAdmin)

@@ -218,7 +218,7 @@ namespace lorvonex.Classes {
 							returnvalue = "Thirty";
 							break;
 						case "4":
-							returnvalue = "Fourty";
+							returnvalue = "Forty";
 							break;
 						case "5":
 							returnvalue = "Fifty";

@@ -125,6 +125,7 @@ namespace lorvonex
 
             if (Result)
             {
+                if (timer != null) timer.Dispose();
                 prog1.Value = 100;
                 lblMsg.Text = "OTP successfully verified...";
                 winSplash win = new winSplash();

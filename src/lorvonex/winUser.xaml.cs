@@ -147,7 +147,7 @@ namespace lorvonex
 
             var diag = new winDialogPassword();
             diag.Owner = Application.Current.Windows.OfType<MainWindow>().First();
-            diag.Prompt = "Enter New Password";
+            diag.Prompt = "New Password";
 
             if (diag.ShowDialog() == false) return;
 
