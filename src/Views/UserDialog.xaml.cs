@@ -171,6 +171,7 @@ namespace lorvonex
             {
                 Logger.LogIt("error", "winUserDialog | EditColumn_Click | " + ex.Message);
                 MessageBox.Show("A problem occurred.\n" + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                return;
             }
 
             this.fullname = txtFullName.Text;
