@@ -23,11 +23,12 @@ namespace lorvonex.Tests
         public void WorkProfileInForceIsTheLatestStartedByPeriodEnd()
         {
             Company.Create();
-            int period, march, april, may;
+            int period, march, april, may, without;
             using (var app = new AppDbContext())
             {
                 period = app.Periods.Single().Id;   // April 2024
                 int emp = AddEmployee(app, "Asha").Id;
+                without = AddEmployee(app, "NoProfile").Id;
                 var m = app.WorkProfiles.Add(new WorkProfile { EmployeeId = emp, StartDate = new DateTime(2024, 3, 1), IsActive = true });
                 var a = app.WorkProfiles.Add(new WorkProfile { EmployeeId = emp, StartDate = new DateTime(2024, 4, 10) });
                 var n = app.WorkProfiles.Add(new WorkProfile { EmployeeId = emp, StartDate = new DateTime(2024, 5, 1), IsActive = true });
@@ -37,7 +38,11 @@ namespace lorvonex.Tests
             DbFunctions.SetActiveWorkProfiles(period);
             using (var app = new AppDbContext())
             {
-                Assert.Equal(new[] { april }, app.WorkProfiles.Where(w => w.IsActive).Select(w => w.Id).ToArray());
+                Assert.Equal(new[] { april }, app.WorkProfiles.Where(w => w.IsActive && w.Id <= may).Select(w => w.Id).ToArray());
+                // an employee without a profile gets one from the period start, in force
+                var made = app.WorkProfiles.Single(w => w.EmployeeId == without);
+                Assert.True(made.IsActive);
+                Assert.Equal(new DateTime(2024, 4, 1), made.StartDate);
             }
         }
 

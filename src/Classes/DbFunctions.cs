@@ -229,7 +229,8 @@ namespace lorvonex.Classes
                                 CostCenterId = defaultCostCenterId,
                                 DepartmentId = defaultDepartmentId,
                                 DesignationId = defaultDesignationId,
-                                ShiftId = defaultShiftId
+                                ShiftId = defaultShiftId,
+                                IsActive = true
                             });
                             _context.SaveChanges();
 

@@ -312,9 +312,12 @@ namespace lorvonex
                 {
                     StartDateSalary = dtDOJ.SelectedDate == null ? DateTime.Today : dtDOJ.SelectedDate.Value;
                     lblDateSalary.Content = StartDateSalary.ToString("dd/MM/yyyy");
-                    SalGridFixed.Items.Refresh();
-                    SalGridRate.Items.Refresh();
-                    SalGridTime.Items.Refresh();
+                    SalGridFixed.ItemsSource = null;
+                    SalGridFixed.ItemsSource = fixedSalary;
+                    SalGridRate.ItemsSource = null;
+                    SalGridRate.ItemsSource = rateSalary;
+                    SalGridTime.ItemsSource = null;
+                    SalGridTime.ItemsSource = timeSalary;
                     return;
                 }
 

@@ -422,6 +422,8 @@ namespace lorvonex
                 });
             }
 
+            if (SaveRecords)
+                DbFunctions.SetActiveWorkProfiles(EnVar.ActivePeriodId);
             this.Dispatcher.Invoke(() =>
             {
                 prog1.Value = 0;

@@ -38,6 +38,9 @@ namespace lorvonex
                 fixedSalary.Clear();
                 rateSalary.Clear();
                 timeSalary.Clear();
+                SalFixedGrid.Items.Refresh();
+                SalrateGrid.Items.Refresh();
+                SalTimeGrid.Items.Refresh();
                 var dates = db.Salaries.Where(a => a.EmployeeId == EmployeeId).Select(s => new DateDTO { dt = s.StartDate, date = "", delete = "Delete" }).Distinct().OrderByDescending(x => x.dt).ToList();
                 dates.ForEach(a => a.date = a.dt.ToString("dd-MM-yyyy"));
                 GridDate.ItemsSource = dates;
