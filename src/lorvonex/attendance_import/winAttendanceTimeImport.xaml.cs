@@ -244,7 +244,8 @@ namespace lorvonex
         {
             if (string.IsNullOrEmpty(setting.TextColSeparator)
                 || setting.TextCodeColumn == null
-                || setting.TextDateTimeColumn == null)
+                || setting.TextDateTimeColumn == null
+                || string.IsNullOrEmpty(setting.TextDateTimeFormat))
             {
                 MessageBox.Show("Import settings are not defined correctly. Cannot proceed with import. \n\nGo to Setup > Leaves & Attendance > Attendance Import Settings to define import source.", "Warning", System.Windows.MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
@@ -297,7 +298,7 @@ namespace lorvonex
                     {
                         importLog.Add("Line No. " + Count + " skipped due to invalid format (Code value not numeric)");
                     }
-                    else if (!DateTime.TryParse(lineparts[setting.TextDateTimeColumn.Value - 1], out DateTime TimeStamp))
+                    else if (!DateTime.TryParseExact(lineparts[setting.TextDateTimeColumn.Value - 1], setting.TextDateTimeFormat, System.Globalization.DateTimeFormatInfo.InvariantInfo, System.Globalization.DateTimeStyles.AllowWhiteSpaces, out DateTime TimeStamp))
                     {
                         importLog.Add("Line No. " + Count + " skipped due to invalid format (Date/Time value not valid)");
                     }
