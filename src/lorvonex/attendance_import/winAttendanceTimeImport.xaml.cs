@@ -404,7 +404,7 @@ namespace lorvonex
                                 cells.Add(row.GetCell(cellCounter, MissingCellPolicy.CREATE_NULL_AS_BLANK));
                             }
 
-                            importDataTable.Rows.Add(cells.Select(c => c.ToString()).ToArray());
+                            importDataTable.Rows.Add(cells.Select(c => c.CellType == CellType.Numeric && DateUtil.IsCellDateFormatted(c) ? c.DateCellValue.Value.ToString("yyyy-MM-dd HH:mm:ss") : c.ToString()).ToArray());
                         }
                     }
                 }
@@ -598,7 +598,7 @@ namespace lorvonex
 
                     this.Dispatcher.Invoke(() =>
                     {
-                        prog1.Value = (Double)(i / table.Rows.Count) * 100;
+                        prog1.Value = (Double)i / table.Rows.Count * 100;
                         lblProgress.Content = "Record No. " + i;
                     });
                 }
