@@ -216,10 +216,6 @@ namespace lorvonex
 
                         if (accesslist.Where(a => a.AccessArea == "setup").Count() == 0) win.mnuSetup.IsEnabled = false;
                     }
-                    //the toolbar buttons follow their menu items
-                    win.btnToolEmpAdd.IsEnabled = win.mnuEmpAdd.IsEnabled;
-                    win.btnToolEmpOpen.IsEnabled = win.mnuEmpEdit.IsEnabled;
-                    win.btnToolRunPayroll.IsEnabled = win.mnuTrnRunPayroll.IsEnabled;
                 }
 
                 win.Show();
