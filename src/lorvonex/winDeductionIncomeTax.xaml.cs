@@ -140,7 +140,7 @@ namespace lorvonex
                                        {
                                            id = sc.Id,
                                            name = sc.Name,
-                                           comptype = sc.CompType == "F" ? "Fixed" : sc.CompType == "R" ? "Rate Based" : sc.CompType == "T" ? "Time Linked" : sc.CompType == "S" ? "System" : "Manual",
+                                           comptype = sc.CompType == "F" ? "Fixed" : sc.CompType == "R" ? "Rate Based" : sc.CompType == "T" ? "Time Linked" : sc.CompType == "C" ? "Calculated Rate" : sc.CompType == "S" ? "System" : "Manual",
                                            basic = ec != null ? ec.Basic : false,
                                            hra = ec != null ? ec.Hra : false,
                                            profit = ec != null ? ec.Profit : false,

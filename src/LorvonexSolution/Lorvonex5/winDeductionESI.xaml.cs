@@ -145,7 +145,7 @@ namespace lorvonex
                                 id = sc.Id,
                                 name = sc.Name,
                                 alias = sc.Alias,
-                                comptype = sc.CompType == "F" ? "Fixed" : (sc.CompType == "R" ? "Rate Based" : (sc.CompType == "T" ? "Time Linked" : "Manual")),
+                                comptype = sc.CompType == "F" ? "Fixed" : (sc.CompType == "R" ? "Rate Based" : (sc.CompType == "T" ? "Time Linked" : (sc.CompType == "C" ? "Calculated Rate" : (sc.CompType == "S" ? "System Defined" : "Manual")))),
                                 applicable = ec == null ? false : true
                             })
                         .ToList();
