@@ -14,6 +14,14 @@ namespace lorvonex
     /// </summary>
     public partial class winTrnRunPayroll : Window
     {
+        private bool _contentLoaded;
+        private Label lblPeriod;
+        private Button btnStart;
+        private TextBlock txtActivity;
+        private StackPanel stackProgress;
+        private ProgressBar prog1;
+        private Label lblProgress;
+
         public void InitializeComponent()
         {
             if (_contentLoaded)
@@ -23,10 +31,14 @@ namespace lorvonex
             _contentLoaded = true;
 
             Loaded += Window_Loaded;
+            Title = "Run Payroll";
+            Width = 480;
+            Height = 400;
+            WindowStartupLocation = WindowStartupLocation.CenterOwner;
 
             StackPanel root = new StackPanel();
 
-            Label lblTitle = new Label();
+            Label lblTitle = new Label { Content = "Run Payroll", FontSize = 16, FontWeight = FontWeights.Bold };
             lblTitle.MouseDown += lblTitle_MouseDown;
             root.Children.Add(lblTitle);
 
@@ -40,8 +52,8 @@ namespace lorvonex
             txtActivity = new TextBlock { TextWrapping = TextWrapping.Wrap };
             root.Children.Add(txtActivity);
 
-            stackProgress = new StackPanel { Orientation = Orientation.Horizontal };
-            prog1 = new ProgressBar();
+            stackProgress = new StackPanel { Orientation = Orientation.Horizontal, Visibility = Visibility.Collapsed };
+            prog1 = new ProgressBar { Width = 300, Height = 16 };
             stackProgress.Children.Add(prog1);
             lblProgress = new Label();
             stackProgress.Children.Add(lblProgress);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -86,6 +87,37 @@ namespace lorvonex
                 MessageBox.Show("A problem occurred.\n" + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
 
+        }
+
+        /// <summary>Runs the payroll of the active period off the UI thread; each step is shown through the Dispatcher.</summary>
+        private void RunPayroll()
+        {
+            var run = new PayrollRun(period.Id, step => Dispatcher.Invoke(() => ShowStep(step)));
+            run.Run(() => IncomeTaxFy202021(run.Employees.Select(a => new EmployeeDTO
+            {
+                Id = a.Id, Name = a.Name, Gender = a.Gender, DateOfBirth = a.DateOfBirth, DateOfJoining = a.DateOfJoining, DateOfExit = a.DateOfExit,
+                DepartmentId = a.DepartmentId, LocationdId = a.LocationId, LocationMetro = a.LocationMetro, LocationState = a.LocationState,
+                ShiftId = a.ShiftId, TotalDays = a.TotalDays, PaidDays = a.PaidDays
+            }).ToList()));
+        }
+
+        private void ShowStep(PayrollRun.Step step)
+        {
+            switch (step)
+            {
+                case PayrollRun.Step.PreparingTimeData: ShowPreparingTimeData(); break;
+                case PayrollRun.Step.TimeSlotsFailed: ShowTimeSlotsFailed(); break;
+                case PayrollRun.Step.PreparingAttendance: ShowPreparingAttendance(); break;
+                case PayrollRun.Step.SummarizingAttendance: ShowSummarizingAttendance(); break;
+                case PayrollRun.Step.CalculatingSalary: ShowCalculatingSalary(); break;
+                case PayrollRun.Step.CalculatingDeductions: ShowCalculatingDeductions(); break;
+                case PayrollRun.Step.CalculatingEsi: ShowCalculatingEsi(); break;
+                case PayrollRun.Step.CalculatingPf: ShowCalculatingPf(); break;
+                case PayrollRun.Step.CalculatingProfessionalTax: ShowCalculatingProfessionalTax(); break;
+                case PayrollRun.Step.CalculatingIncomeTax: ShowCalculatingIncomeTax(); break;
+                case PayrollRun.Step.Finalizing: ShowFinalizing(); break;
+                case PayrollRun.Step.Finished: ShowFinished(); break;
+            }
         }
     }
 }
