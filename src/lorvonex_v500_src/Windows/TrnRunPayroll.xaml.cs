@@ -45,14 +45,14 @@ namespace lorvonex
 
                 PeriodIds = context.Periods.Where(a => a.DateStart >= FyStartDate && a.DateStart <= FyEndDate).Select(a => a.Id).ToList();
                 FixedCompIds = context.Components.Where(a => a.IsActive == true && a.CompType == "F").Select(a => a.Id).ToList();
-                SalCompIds = context.IncomeTaxComponents.Where(a => a.Perk == false && a.Profit == false).Select(a => a.Id).ToList();
-                ExemptCompsIds = context.IncomeTaxComponents.Where(a => a.Exempt == true).Select(a => a.Id).ToList();
-                ExemptAltSchemeCompsIds = context.IncomeTaxComponents.Where(a => a.ExemptAltScheme == true).Select(a => a.Id).ToList();
-                PerkCompIds = context.IncomeTaxComponents.Where(a => a.Perk == true).Select(a => a.Id).ToList();
-                ProfitCompIds = context.IncomeTaxComponents.Where(a => a.Profit == true).Select(a => a.Id).ToList();
-                BasicCompIds = context.IncomeTaxComponents.Where(a => a.Basic == true).Select(a => a.Id).ToList();
-                HraCompIds = context.IncomeTaxComponents.Where(a => a.Hra == true).Select(a => a.Id).ToList();
-                EntAllCompIds = context.IncomeTaxComponents.Where(a => a.EntAll == true).Select(a => a.Id).ToList();
+                SalCompIds = context.IncomeTaxComponents.Where(a => a.Perk == false && a.Profit == false).Select(a => a.ComponentId).ToList();
+                ExemptCompsIds = context.IncomeTaxComponents.Where(a => a.Exempt == true).Select(a => a.ComponentId).ToList();
+                ExemptAltSchemeCompsIds = context.IncomeTaxComponents.Where(a => a.ExemptAltScheme == true).Select(a => a.ComponentId).ToList();
+                PerkCompIds = context.IncomeTaxComponents.Where(a => a.Perk == true).Select(a => a.ComponentId).ToList();
+                ProfitCompIds = context.IncomeTaxComponents.Where(a => a.Profit == true).Select(a => a.ComponentId).ToList();
+                BasicCompIds = context.IncomeTaxComponents.Where(a => a.Basic == true).Select(a => a.ComponentId).ToList();
+                HraCompIds = context.IncomeTaxComponents.Where(a => a.Hra == true).Select(a => a.ComponentId).ToList();
+                EntAllCompIds = context.IncomeTaxComponents.Where(a => a.EntAll == true).Select(a => a.ComponentId).ToList();
 
                 switch (period.DateEnd.Month)
                 {
@@ -182,7 +182,7 @@ namespace lorvonex
                         {
                             exemptEA += ((context.Salaries.Where(a => a.EmployeeId == emp.Id && a.IsActive == true && EntAllCompIds.Contains(a.ComponentId) && FixedCompIds.Contains(a.ComponentId)).Select(a => a.Amount).DefaultIfEmpty(0).Sum()) * PeriodPos);
 
-                            profTax += profTax * PeriodPos;
+                            profTax += context.MonthSalaries.Where(a => a.EmployeeId == emp.Id && a.PeriodId == this.period.Id && a.DeductionId != null && a.DeductionId == ProfTaxDedId).Select(a => a.Amount).DefaultIfEmpty(0).Sum() * PeriodPos;
                         }
                         context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 10, Description = "Professional Tax", Amount = (int)profTax });
                     }
@@ -208,7 +208,7 @@ namespace lorvonex
 
                     // 80C | PF Section
                     var PfEmployee = (context.PfComputations.Where(a => a.EmployeeId == emp.Id && PeriodIds.Contains(a.PeriodId)).Select(a => a.EmployeeAmount).DefaultIfEmpty(0).Sum());
-                    PfEmployee += (PfEmployee * PeriodPos);
+                    PfEmployee += (context.PfComputations.Where(a => a.EmployeeId == emp.Id && a.PeriodId == this.period.Id).Select(a => a.EmployeeAmount).DefaultIfEmpty(0).Sum() * PeriodPos);
 
                     context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 17, Description = IncomeTaxCodes.GetName(IncomeTaxCodes.Code._80C_EPF), SubSubAmount = PfEmployee });
 
@@ -305,6 +305,7 @@ namespace lorvonex
                     var taxE = (context.MonthSalaries.Where(a => a.PeriodId == this.period.Id && a.EmployeeId == emp.Id && a.ComponentId != null).Select(a => a.Amount).DefaultIfEmpty(0).Sum());
                     taxE -= (context.MonthSalaries.Where(a => a.PeriodId == this.period.Id && a.EmployeeId == emp.Id && a.DeductionId != null).Select(a => a.Amount).DefaultIfEmpty(0).Sum());
                     if (monthlyDed > taxE) monthlyDed = (int)taxE;
+                    context.SaveChanges();
 
                     using (var context1 = new AppDbContext())
                     {
