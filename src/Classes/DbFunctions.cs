@@ -549,6 +549,50 @@ namespace lorvonex.Classes
                 return false;
             }
         }
+        /// <summary>
+        /// The active employees in service during the period whose work profile in force at its end is at the location,
+        /// by employee code, with that profile's department and designation.
+        /// </summary>
+        public static List<(Employee Employee, string Department, string Designation)> GetEmployeesOfLocation(int LocationId, Period period)
+        {
+            var list = new List<(Employee Employee, string Department, string Designation)>();
+            using (AppDbContext db = new AppDbContext())
+            {
+                var emps = db.Employees.Where(a => a.IsActive == true && a.DateOfJoining <= period.DateEnd && (a.DateOfExit == null || a.DateOfExit >= period.DateStart)).OrderBy(a => a.EmployeeCode).ToList();
+                foreach (Employee emp in emps)
+                {
+                    var wp = db.WorkProfiles.Where(a => a.EmployeeId == emp.Id && a.StartDate <= period.DateEnd).OrderByDescending(a => a.StartDate).FirstOrDefault();
+                    if (wp == null || wp.LocationId != LocationId) continue;
+                    list.Add((emp,
+                        db.Departments.Where(a => a.Id == wp.DepartmentId).Select(a => a.Name).FirstOrDefault(),
+                        db.Designations.Where(a => a.Id == wp.DesignationId).Select(a => a.Name).FirstOrDefault()));
+                }
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// Every employee by name, with the department and designation of the active work profile (blank without one).
+        /// </summary>
+        public static List<(Employee Employee, string Department, string Designation)> GetEmployeesWithActiveProfile()
+        {
+            using (AppDbContext db = new AppDbContext())
+            {
+                var profiles = db.WorkProfiles.Where(a => a.IsActive == true).OrderByDescending(a => a.StartDate).ToList();
+                var departments = db.Departments.ToList();
+                var designations = db.Designations.ToList();
+                return db.Employees.OrderBy(a => a.DisplayName).ToList()
+                    .Select(emp =>
+                    {
+                        var wp = profiles.FirstOrDefault(a => a.EmployeeId == emp.Id);
+                        return (emp,
+                            wp == null ? "" : departments.Where(a => a.Id == wp.DepartmentId).Select(a => a.Name).FirstOrDefault(),
+                            wp == null ? "" : designations.Where(a => a.Id == wp.DesignationId).Select(a => a.Name).FirstOrDefault());
+                    })
+                    .ToList();
+            }
+        }
+
         public static string GetEmployeeCode(int Id, string Prefix = "", string Suffix = "", short Len = 1)
         {
             if (string.IsNullOrEmpty(Prefix) && string.IsNullOrEmpty(Suffix) && Len == 1)

@@ -103,11 +103,8 @@ namespace lorvonex
 
             using (AppDbContext db = new AppDbContext())
             {
-                var emps = db.Employees.Where(a => a.IsActive == true && a.DateOfJoining <= period.DateEnd && (a.DateOfExit == null || a.DateOfExit >= period.DateStart)).OrderBy(a => a.EmployeeCode).ToList();
-                foreach (Employee emp in emps)
+                foreach (var (emp, department, designation) in DbFunctions.GetEmployeesOfLocation(LocationId, period))
                 {
-                    var wp = db.WorkProfiles.Where(a => a.EmployeeId == emp.Id && a.StartDate <= period.DateEnd).OrderByDescending(a => a.StartDate).FirstOrDefault();
-                    if (wp == null || wp.LocationId != LocationId) continue;
                     var pcc = db.SalaryCaptures.Where(a => a.PeriodId == period.Id && a.ComponentId == ComponentId && a.EmployeeId == emp.Id && a.IsArrear == IsArrear).FirstOrDefault();
                     gridItems.Add(new GridItem()
                     {
@@ -115,8 +112,8 @@ namespace lorvonex
                         compid = ComponentId,
                         empcode = emp.EmployeeCode,
                         empname = emp.DisplayName,
-                        department = db.Departments.Where(a => a.Id == wp.DepartmentId).Select(a => a.Name).FirstOrDefault(),
-                        designation = db.Designations.Where(a => a.Id == wp.DesignationId).Select(a => a.Name).FirstOrDefault(),
+                        department = department,
+                        designation = designation,
                         amount = pcc == null ? 0 : pcc.Rate
                     });
                 }

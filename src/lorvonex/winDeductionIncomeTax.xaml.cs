@@ -197,29 +197,19 @@ namespace lorvonex
         {
             try
             {
-                using (AppDbContext db = new AppDbContext())
-                {
-                    var profiles = db.WorkProfiles.Where(a => a.IsActive == true).OrderByDescending(a => a.StartDate).ToList();
-                    var departments = db.Departments.ToList();
-                    var designations = db.Designations.ToList();
-                    numbers = db.Employees.OrderBy(a => a.DisplayName).ToList()
-                        .Where(a => emptyOnly == false || string.IsNullOrWhiteSpace(a.Pan))
-                        .Select(emp =>
-                        {
-                            var wp = profiles.FirstOrDefault(a => a.EmployeeId == emp.Id);
-                            return new NumberDTO()
-                            {
-                                id = emp.Id,
-                                name = emp.DisplayName,
-                                department = wp == null ? "" : departments.Where(a => a.Id == wp.DepartmentId).Select(a => a.Name).FirstOrDefault(),
-                                designation = wp == null ? "" : designations.Where(a => a.Id == wp.DesignationId).Select(a => a.Name).FirstOrDefault(),
-                                pan = emp.Pan
-                            };
-                        })
-                        .ToList();
-                    EmployeeGrid.ItemsSource = null;
-                    EmployeeGrid.ItemsSource = numbers;
-                }
+                numbers = Classes.DbFunctions.GetEmployeesWithActiveProfile()
+                    .Where(a => emptyOnly == false || string.IsNullOrWhiteSpace(a.Employee.Pan))
+                    .Select(a => new NumberDTO()
+                    {
+                        id = a.Employee.Id,
+                        name = a.Employee.DisplayName,
+                        department = a.Department,
+                        designation = a.Designation,
+                        pan = a.Employee.Pan
+                    })
+                    .ToList();
+                EmployeeGrid.ItemsSource = null;
+                EmployeeGrid.ItemsSource = numbers;
             }
             catch (Exception e1)
             {

@@ -84,11 +84,8 @@ namespace lorvonex
 
             using (var db = new AppDbContext())
             {
-                var emps = db.Employees.Where(a => a.IsActive == true && a.DateOfJoining <= period.DateEnd && (a.DateOfExit == null || a.DateOfExit >= period.DateStart)).OrderBy(a => a.EmployeeCode).ToList();
-                foreach (var emp in emps)
+                foreach (var (emp, department, designation) in DbFunctions.GetEmployeesOfLocation(LocationId, period))
                 {
-                    var wp = db.WorkProfiles.Where(a => a.EmployeeId == emp.Id && a.StartDate <= period.DateEnd).OrderByDescending(a => a.StartDate).FirstOrDefault();
-                    if (wp == null || wp.LocationId != LocationId) continue;
                     var rec = db.SalaryCaptures.Where(a => a.PeriodId == period.Id && a.ComponentId == ComponentId && a.EmployeeId == emp.Id).FirstOrDefault();
                     gridItems.Add(new GridItem
                     {
@@ -96,8 +93,8 @@ namespace lorvonex
                         compid = ComponentId,
                         empcode = emp.EmployeeCode,
                         empname = emp.DisplayName,
-                        department = db.Departments.Where(a => a.Id == wp.DepartmentId).Select(a => a.Name).FirstOrDefault(),
-                        designation = db.Designations.Where(a => a.Id == wp.DesignationId).Select(a => a.Name).FirstOrDefault(),
+                        department = department,
+                        designation = designation,
                         units = rec == null ? 0 : rec.Units
                     });
                 }

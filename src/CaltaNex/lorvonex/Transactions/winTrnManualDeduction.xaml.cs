@@ -87,11 +87,8 @@ namespace lorvonex
 
             using (AppDbContext ctx = new AppDbContext())
             {
-                List<Employee> emps = ctx.Employees.Where(a => a.IsActive == true && a.DateOfJoining <= this.period.DateEnd && (a.DateOfExit == null || a.DateOfExit >= this.period.DateStart)).OrderBy(a => a.EmployeeCode).ToList();
-                foreach (Employee emp in emps)
+                foreach (var (emp, department, designation) in Classes.DbFunctions.GetEmployeesOfLocation(LocationId, this.period))
                 {
-                    WorkProfile wp = ctx.WorkProfiles.Where(a => a.EmployeeId == emp.Id && a.StartDate <= this.period.DateEnd).OrderByDescending(a => a.StartDate).FirstOrDefault();
-                    if (wp == null || wp.LocationId != LocationId) continue;
                     DeductionCapture dc = ctx.DeductionCaptures.Where(a => a.PeriodId == this.period.Id && a.DeductionId == DeductionId && a.EmployeeId == emp.Id).FirstOrDefault();
                     this.gridItems.Add(new GridItem()
                     {
@@ -99,8 +96,8 @@ namespace lorvonex
                         dedid = DeductionId,
                         empcode = emp.EmployeeCode,
                         empname = emp.DisplayName,
-                        department = ctx.Departments.Where(a => a.Id == wp.DepartmentId).Select(a => a.Name).FirstOrDefault(),
-                        designation = ctx.Designations.Where(a => a.Id == wp.DesignationId).Select(a => a.Name).FirstOrDefault(),
+                        department = department,
+                        designation = designation,
                         amount = dc == null ? 0 : dc.Amount
                     });
                 }
