@@ -8,7 +8,7 @@ namespace lorvonex.Tests
 {
     public class PayrollRunTests
     {
-        /// <summary>A company (period Apr-2024, Sundays off) whose location has ESI, PF and PT, with active rates, BASIC under PF
+        /// <summary>A company (period Apr-2024, Sundays off) whose location has ESI and PF, with active ESI, PF and PT rates, BASIC under PF
         /// and BASIC+HRA under ESI and PT, and one employee on a fixed salary.</summary>
         private static int Setup(decimal basic, decimal hra, DateTime joined, string defaultAttendance = "P")
         {
@@ -16,7 +16,7 @@ namespace lorvonex.Tests
             using (var db = new AppDbContext())
             {
                 var location = db.Locations.Find(1);
-                location.ESIApplicable = location.PFApplicable = location.PTaxApplicable = true;
+                location.ESIApplicable = location.PFApplicable = true;
                 db.EsiRates.First().IsActive = true;
                 db.PfRates.First().IsActive = true;
                 db.ProfTaxRates.Where(a => a.StateName == "Karnataka" || a.StateName == "Maharashtra").ToList().ForEach(a => a.IsActive = true);
@@ -76,13 +76,16 @@ namespace lorvonex.Tests
         }
 
         [Fact]
-        public void PfWagesAreCappedAndEsiSkipsWagesOverTheCeiling()
+        public void PfWagesAreCappedWithoutTheLoanOrASeniorsPensionAndEsiSkipsWagesOverTheCeiling()
         {
-            Setup(30000, 0, new DateTime(2020, 1, 1));
+            // A member of 64 (senior age 58, senior pension 0 %) who is paid out a loan in the period.
+            var empId = Setup(30000, 0, new DateTime(2020, 1, 1));
             using (var db = new AppDbContext())
             {
                 var rate = db.PfRates.First();
                 rate.EmployeePfMaxSalary = rate.EmployerPfMaxSalary = rate.EmployerPensionMaxSalary = rate.EdliMaxSalary = 15000;
+                db.Employees.Find(empId).DateOfBirth = new DateTime(1960, 1, 1);
+                db.Loans.Add(new Loan { EmployeeId = empId, LoanAmount = 50000, InterestMethod = "Flat", PaymentDate = new DateTime(2024, 4, 10), DeductionStartDate = new DateTime(2024, 5, 1) });
                 db.SaveChanges();
             }
 
@@ -91,7 +94,7 @@ namespace lorvonex.Tests
             using (var db = new AppDbContext())
             {
                 var pf = db.PfComputations.Single();
-                Assert.Equal((30000, 15000, 1800, 551, 15000, 1250), (pf.GrossWages, pf.PfWages, pf.EmployeeAmount, pf.EmployerAmount, pf.PensionWages, pf.PensionAmount));
+                Assert.Equal((30000, 15000, 1800, 1800, 15000, 0, 0), (pf.GrossWages, pf.PfWages, pf.EmployeeAmount, pf.EmployerAmount, pf.EdliWages, pf.PensionWages, pf.PensionAmount));
                 Assert.Empty(db.EsiComputations);
             }
         }
@@ -120,13 +123,18 @@ namespace lorvonex.Tests
         [Fact]
         public void FixedSalaryIsProratedOnPaidDaysFromPunchesHalfDaysAndJoining()
         {
-            // Joined on 16-Apr: 15 days in service, Sundays 21 and 28 off; a punched day is present, a half day counts 0.5,
+            // Joined on 16-Apr: 15 days in service, Sundays 21 and 28 off; with "present if any punch" off, a day punched for
+            // the minimum in-office minutes is present and one punched for less is not, a half day counts 0.5,
             // every other day takes the default attendance (absent).
             var empId = Setup(30000, 0, new DateTime(2024, 4, 16), "A");
             using (var db = new AppDbContext())
             {
+                db.AttendanceSettings.First().PresentIfPunchFound = false;
+                db.AttendanceSettings.First().MinPresentMinutes = 540;
                 db.AttendancePunches.Add(new AttendancePunch { EmployeeId = empId, TimeStamp = new DateTime(2024, 4, 16, 9, 0, 0) });
                 db.AttendancePunches.Add(new AttendancePunch { EmployeeId = empId, TimeStamp = new DateTime(2024, 4, 16, 18, 30, 0) });
+                db.AttendancePunches.Add(new AttendancePunch { EmployeeId = empId, TimeStamp = new DateTime(2024, 4, 18, 9, 0, 0) });
+                db.AttendancePunches.Add(new AttendancePunch { EmployeeId = empId, TimeStamp = new DateTime(2024, 4, 18, 9, 5, 0) });
                 db.AttendanceCaptures.Add(new AttendanceCapture { EmployeeId = empId, Date = new DateTime(2024, 4, 17), AttendanceId1 = 1, AttendanceId2 = 2 });
                 db.SaveChanges();
             }
@@ -135,11 +143,45 @@ namespace lorvonex.Tests
 
             using (var db = new AppDbContext())
             {
-                var time = db.AttendanceTimeSummaries.Single();
+                var time = db.AttendanceTimeSummaries.Single(a => a.Date == new DateTime(2024, 4, 16));
                 Assert.Equal((570, 0, 30), (time.InMinutes, time.EarlyMinutes, time.LateMinutes));
                 var summary = db.MonthSummaries.Single();
                 Assert.Equal((3.5M, 1.5M, 11.5M, 2M), (summary.PaidDays, summary.Presents, summary.Absents, summary.WeekOffs));
                 Assert.Equal(3500M, Earned(db, empId, 1));
+            }
+        }
+
+        [Fact]
+        public void LeaveIsGrantedEncashedOnLeAndLapsedInTheirMonthsAndTheClosingCarriesOver()
+        {
+            // CL: 1.5 days granted when presents are more than 20, up to 2 days encashed on BASIC and what is left above 1 lapsed, both in April.
+            var empId = Setup(30000, 0, new DateTime(2020, 1, 1));
+            using (var db = new AppDbContext())
+            {
+                var cl = db.AttendanceTypes.Single(a => a.Alias == "CL");
+                cl.IsBalance = cl.IsGrant = cl.IsEncash = cl.IsLapse = true;
+                cl.GrantCondition = "P"; cl.GrantIfBaseMoreThan = true; cl.GrantBaseLimit = 20; cl.GrantCount = 1.5M;
+                cl.EncashMonth = cl.LapseMonth = 4; cl.EncashLimit = 2; cl.LapseAbove = 1;
+                db.AttendanceEncashComponents.Add(new AttendanceEncashComponent { AttendanceId = cl.Id, ComponentId = 1 });
+                db.AttendanceCorrections.Add(new AttendanceCorrection { PeriodId = 1, EmployeeId = empId, AttendanceId = cl.Id, Days = 5 });
+                db.AttendanceCaptures.Add(new AttendanceCapture { EmployeeId = empId, Date = new DateTime(2024, 4, 2), AttendanceId1 = cl.Id });
+                db.Periods.Add(new Period { Name = "May-2024", DateStart = new DateTime(2024, 5, 1), DateEnd = new DateTime(2024, 5, 31), IsActive = true });
+                db.SaveChanges();
+            }
+
+            new PayrollRun(1, null).Run(null);
+            new PayrollRun(2, null).Run(null);
+
+            using (var db = new AppDbContext())
+            {
+                // April: 25 presents; balance 0 + 1.5 + 5 - 1 = 5.5, 2 encashed, 2.5 lapsed. May: 27 presents, nothing encashed.
+                var april = db.AttendanceSummaries.Single(a => a.PeriodId == 1);
+                Assert.Equal((0M, 1.5M, 1M, 5M, 2M, 2.5M, 1M), (april.Opening, april.Granted, april.Taken, april.Correction, april.Encashed, april.Lapsed, april.Closing));
+                var may = db.AttendanceSummaries.Single(a => a.PeriodId == 2);
+                Assert.Equal((1M, 1.5M, 0M, 0M, 2.5M), (may.Opening, may.Granted, may.Encashed, may.Lapsed, may.Closing));
+                var leId = db.Components.Single(a => a.SysCode == "LE").Id;
+                var le = db.MonthSalaries.Single(a => a.ComponentId == leId);
+                Assert.Equal((1, 1000M, 2M, 2000M), (le.PeriodId, le.Rate, le.Units, le.Amount));
             }
         }
     }

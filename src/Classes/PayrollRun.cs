@@ -31,7 +31,6 @@ namespace lorvonex.Classes
             public string LocationState;
             public bool EsiApplicable;
             public bool PfApplicable;
-            public bool PTaxApplicable;
             public int ShiftId;
             public decimal TotalDays;
             public decimal PaidDays;
@@ -138,7 +137,7 @@ namespace lorvonex.Classes
                         Id = emp.Id, Name = emp.DisplayName, Gender = emp.Gender, DateOfBirth = emp.DateOfBirth,
                         DateOfJoining = emp.DateOfJoining, DateOfExit = emp.DateOfExit, DepartmentId = profile.DepartmentId,
                         LocationId = profile.LocationId, LocationMetro = location.ITaxMetro, LocationState = location.StateName,
-                        EsiApplicable = location.ESIApplicable, PfApplicable = location.PFApplicable, PTaxApplicable = location.PTaxApplicable,
+                        EsiApplicable = location.ESIApplicable, PfApplicable = location.PFApplicable,
                         ShiftId = profile.ShiftId, TotalDays = totalDays
                     });
                 }
@@ -179,7 +178,7 @@ namespace lorvonex.Classes
         }
 
         /// <summary>Days of each attendance type per employee: the captured attendance (half days count 0.5), else holiday,
-        /// week off, present when punched long enough, else the default attendance. Days out of service count for no type.</summary>
+        /// week off, present when punched (or in office long enough, as set), else the default attendance. Days out of service count for no type.</summary>
         private Dictionary<int, Dictionary<int, decimal>> PrepareAttendance()
         {
             var result = new Dictionary<int, Dictionary<int, decimal>>();
@@ -217,7 +216,7 @@ namespace lorvonex.Classes
                         var time = times.FirstOrDefault(a => a.EmployeeId == emp.Id && a.Date == day);
                         if (holidays.Any(a => a.LocationId == emp.LocationId && a.Date.Date == day)) add(holiday, 1);
                         else if (weekOffs[key]) add(weekOff, 1);
-                        else if (setting.PresentIfPunchFound && time != null && time.InMinutes >= setting.MinPresentMinutes) add(present, 1);
+                        else if (time != null && (setting.PresentIfPunchFound || time.InMinutes >= setting.MinPresentMinutes)) add(present, 1);
                         else add(deflt, 1);
                     }
                     result[emp.Id] = days;
@@ -227,7 +226,8 @@ namespace lorvonex.Classes
             return result;
         }
 
-        /// <summary>AttendanceSummaries of the leaves (opening from the previous period, taken, corrections, closing) and the days of MonthSummaries.</summary>
+        /// <summary>AttendanceSummaries of the leaves (opening from the previous period, granted, taken, corrections, encashed and lapsed
+        /// in their months, closing) and the days of MonthSummaries.</summary>
         private void SummarizeAttendance(Dictionary<int, Dictionary<int, decimal>> attendance)
         {
             using (var db = new AppDbContext())
@@ -245,11 +245,16 @@ namespace lorvonex.Classes
                         var correction = corrections.Where(a => a.EmployeeId == emp.Id && a.AttendanceId == leave.Id).Sum(a => a.Days);
                         var opening = leave.IsBalance ? db.AttendanceSummaries.Where(a => a.PeriodId == prevPeriodId && a.EmployeeId == emp.Id && a.AttendanceId == leave.Id)
                             .Select(a => a.Closing).DefaultIfEmpty(0).Sum() : 0;
-                        if (taken == 0 && correction == 0 && opening == 0) continue;
+                        var grantBase = count(t => t.SysCode == leave.GrantCondition);
+                        var granted = leave.IsGrant && (leave.GrantIfBaseMoreThan ? grantBase > leave.GrantBaseLimit : grantBase < leave.GrantBaseLimit) ? leave.GrantCount : 0;
+                        var balance = opening + granted + correction - taken;
+                        var encashed = leave.IsEncash && leave.EncashMonth == period.DateEnd.Month ? Math.Max(0, Math.Min(leave.EncashLimit, balance)) : 0;
+                        var lapsed = leave.IsLapse && leave.LapseMonth == period.DateEnd.Month ? Math.Max(0, balance - encashed - leave.LapseAbove) : 0;
+                        if (taken == 0 && correction == 0 && opening == 0 && granted == 0 && encashed == 0 && lapsed == 0) continue;
                         db.AttendanceSummaries.Add(new AttendanceSummary
                         {
-                            PeriodId = period.Id, EmployeeId = emp.Id, AttendanceId = leave.Id, Opening = opening, Taken = taken,
-                            Correction = correction, Closing = leave.IsBalance ? opening + correction - taken : 0
+                            PeriodId = period.Id, EmployeeId = emp.Id, AttendanceId = leave.Id, Opening = opening, Granted = granted, Taken = taken,
+                            Correction = correction, Encashed = encashed, Lapsed = lapsed, Closing = leave.IsBalance ? balance - encashed - lapsed : 0
                         });
                     }
                     db.MonthSummaries.Add(new MonthSummary
@@ -265,7 +270,7 @@ namespace lorvonex.Classes
         }
 
         /// <summary>MonthSalaries per component: fixed salaries prorated on paid days, the captured units of manual, rate,
-        /// calculated rate and time components (arrears kept apart), time components paid on the time data, and loans paid out.</summary>
+        /// calculated rate and time components (arrears kept apart), time components paid on the time data, leaves encashed and loans paid out.</summary>
         private void CalculateSalary()
         {
             using (var db = new AppDbContext())
@@ -277,6 +282,9 @@ namespace lorvonex.Classes
                 var captures = db.SalaryCaptures.Where(a => a.PeriodId == period.Id).ToList();
                 var times = db.AttendanceTimeSummaries.Where(a => a.Date >= period.DateStart && a.Date < end).ToList();
                 var loanComp = comps.FirstOrDefault(a => a.SysCode == "LOAN");
+                var encashComp = comps.FirstOrDefault(a => a.SysCode == "LE");
+                var encashComps = db.AttendanceEncashComponents.ToList();
+                var encashed = db.AttendanceSummaries.Where(a => a.PeriodId == period.Id && a.Encashed != 0).ToList();
                 foreach (var emp in Employees)
                 {
                     var salaries = db.Salaries.Where(a => a.EmployeeId == emp.Id && a.IsActive == true).ToList();
@@ -305,6 +313,13 @@ namespace lorvonex.Classes
                             Add(db, emp.Id, ts.ComponentId, null, rate, hours, Math.Round(rate * hours, 2));
                         }
                     }
+
+                    if (encashComp != null)
+                        foreach (var leave in encashed.Where(a => a.EmployeeId == emp.Id))
+                        {
+                            var rate = Math.Round(encashComps.Where(a => a.AttendanceId == leave.AttendanceId).Sum(a => rateOf(a.ComponentId)) / emp.TotalDays, 2);
+                            Add(db, emp.Id, encashComp.Id, null, rate, leave.Encashed, Math.Round(rate * leave.Encashed, 2));
+                        }
 
                     if (loanComp != null)
                         foreach (var loan in db.Loans.Where(a => a.EmployeeId == emp.Id && a.PaymentDate >= period.DateStart && a.PaymentDate < end).ToList())
@@ -407,8 +422,9 @@ namespace lorvonex.Classes
             }
         }
 
-        /// <summary>PfComputations (wages of the PF components), PfComputationArrears (arrear wages) with the PF and VPF
-        /// deductions, where the location has PF; each wage is capped at its maximum salary (0 = no cap), senior rates from the senior age.</summary>
+        /// <summary>PfComputations (wages of the PF components; gross wages without the loan paid out), PfComputationArrears (arrear wages)
+        /// with the PF and VPF deductions, where the location has PF; each wage is capped at its maximum salary (0 = no cap), senior rates
+        /// from the senior age, and no pension wages where the senior pension percent is 0.</summary>
         private void CalculatePf()
         {
             using (var db = new AppDbContext())
@@ -417,6 +433,7 @@ namespace lorvonex.Classes
                 var pfDedId = db.Deductions.Where(a => a.SysCode == "PF").Select(a => a.Id).FirstOrDefault();
                 var vpfDedId = db.Deductions.Where(a => a.SysCode == "VPF").Select(a => a.Id).FirstOrDefault();
                 var compIds = db.PfComponents.Select(a => a.ComponentId).ToList();
+                var loanCompIds = db.Components.Where(a => a.SysCode == "LOAN").Select(a => a.Id).ToList();
                 if (rate == null) return;
                 foreach (var emp in Employees.Where(a => a.PfApplicable))
                 {
@@ -430,8 +447,8 @@ namespace lorvonex.Classes
 
                     var pf = new PfComputation
                     {
-                        PeriodId = period.Id, EmployeeId = emp.Id, GrossWages = Rupees(earned.Where(a => !a.IsArrear).Sum(a => a.Amount)),
-                        PfWages = Cap(wages, rate.EmployeePfMaxSalary), PensionWages = Cap(wages, rate.EmployerPensionMaxSalary),
+                        PeriodId = period.Id, EmployeeId = emp.Id, GrossWages = Rupees(earned.Where(a => !a.IsArrear && !loanCompIds.Contains(a.ComponentId.Value)).Sum(a => a.Amount)),
+                        PfWages = Cap(wages, rate.EmployeePfMaxSalary), PensionWages = senior && penPct == 0 ? 0 : Cap(wages, rate.EmployerPensionMaxSalary),
                         EdliWages = Cap(wages, rate.EdliMaxSalary), NcpDays = (int)Math.Round(emp.TotalDays - emp.PaidDays)
                     };
                     pf.EmployeeAmount = Rupees(pf.PfWages * empPct / 100);
@@ -445,7 +462,7 @@ namespace lorvonex.Classes
                         var ar = new PfComputationArrear
                         {
                             PeriodId = period.Id, EmployeeId = emp.Id, PfWages = Cap(arrears, rate.EmployeePfMaxSalary),
-                            PensionWages = Cap(arrears, rate.EmployerPensionMaxSalary), EdliWages = Cap(arrears, rate.EdliMaxSalary)
+                            PensionWages = senior && penPct == 0 ? 0 : Cap(arrears, rate.EmployerPensionMaxSalary), EdliWages = Cap(arrears, rate.EdliMaxSalary)
                         };
                         ar.EmployeeAmount = Rupees(ar.PfWages * empPct / 100);
                         ar.EmployerAmount = Rupees(Cap(arrears, rate.EmployerPfMaxSalary) * erPct / 100);
@@ -463,7 +480,7 @@ namespace lorvonex.Classes
         }
 
         /// <summary>ProfTaxComputations and the PT deduction from the slab of the location's state holding the PT components' wages
-        /// (a slab for the period's month before the slab of every month, 0), where the location has professional tax.</summary>
+        /// (a slab for the period's month before the slab of every month, 0), where the state has active slabs.</summary>
         private void CalculateProfessionalTax()
         {
             using (var db = new AppDbContext())
@@ -471,7 +488,7 @@ namespace lorvonex.Classes
                 var dedId = db.Deductions.Where(a => a.SysCode == "PTAX").Select(a => a.Id).FirstOrDefault();
                 var compIds = db.ProfTaxComponents.Select(a => a.ComponentId).ToList();
                 var rates = db.ProfTaxRates.Where(a => a.IsActive && a.StartDate <= period.DateEnd).ToList();
-                foreach (var emp in Employees.Where(a => a.PTaxApplicable))
+                foreach (var emp in Employees)
                 {
                     var stateRates = rates.Where(a => a.StateName == emp.LocationState).ToList();
                     if (stateRates.Count == 0) continue;
