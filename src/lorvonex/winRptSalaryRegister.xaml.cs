@@ -278,7 +278,7 @@ namespace lorvonex
                             row["comp_fixed_" + c.id.ToString()] = fixedamt;
                             row["comp_units_" + c.id.ToString()] = emplines.Where(a => a.ComponentId == c.id).Sum(a => a.Units);
                             row["comp_earned_" + c.id.ToString()] = earnedamt;
-                            gross += fixedamt;
+                            if (c.cdtype == "F") gross += fixedamt;
                             earned += earnedamt;
                         }
                         foreach (CompDedDTO d in SalDeds)
