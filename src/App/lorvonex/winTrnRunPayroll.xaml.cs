@@ -72,7 +72,9 @@ namespace lorvonex
 
         private void btnLog_Click(object sender, RoutedEventArgs e)
         {
-
+            string filename = System.IO.Path.Combine(Classes.EnVar.AppTempPath, "payroll_run_" + Classes.Functions.RandomString(5) + ".txt");
+            System.IO.File.WriteAllText(filename, txtActivity.Text);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(filename) { UseShellExecute = true });
         }
 
         private void btnExit_Click(object sender, RoutedEventArgs e)
