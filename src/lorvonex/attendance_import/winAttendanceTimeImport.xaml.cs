@@ -313,7 +313,10 @@ namespace lorvonex
                             var emp = db.Employees.Where(a => a.AttendanceMachineCode == Code).FirstOrDefault();
 
                             if (emp == null)
+                            {
+                                Count++;
                                 continue;
+                            }
 
                             gridItems.Add(new GridItem
                             {
@@ -332,7 +335,7 @@ namespace lorvonex
 
                     this.Dispatcher.Invoke(() =>
                     {
-                        prog1.Value = prog1.Value++;
+                        prog1.Value++;
                         lblProgress.Content = "Record No. " + Count;
                     });
 
