@@ -137,7 +137,7 @@ namespace lorvonex
 
         private string MinsToHours(double mins)
         {
-            if (mins > 60)
+            if (mins >= 60)
             {
                 int hrs = (int)(mins / 60);
                 mins = mins - (hrs * 60);
