@@ -206,6 +206,10 @@ namespace lorvonex
                     return;
                 }
                 txtFixedAmount.Text = item.FixedAmount.ToString();
+                foreach (CheckBox check in lstConditionComps.Items)
+                {
+                    check.IsChecked = false;
+                }
                 if (item.FixedCondition)
                 {
                     chkCondition.IsChecked = true;
@@ -213,10 +217,6 @@ namespace lorvonex
                     if (item.FixedConditionLessThan) rdConditionLess.IsChecked = true;
                     else rdConditionMore.IsChecked = true;
 
-                    foreach (CheckBox check in lstConditionComps.Items)
-                    {
-                        check.IsChecked = false;
-                    }
                     var sds = ds.DeductionConditionalComponents.Where(a => a.DeductionId == DeductionId).ToList();
                     foreach (var com in sds)
                     {
