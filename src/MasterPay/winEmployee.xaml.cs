@@ -125,6 +125,7 @@ namespace lorvonex
                 RecordActive = emp.IsActive;
 
                 txtEmpCode.Content = emp.EmployeeCode;
+                dtDOE.Content = emp.DateOfExit == null ? "" : emp.DateOfExit.Value.ToString("dd/MM/yyyy");
                 dtDOJ.Text = emp.DateOfJoining.ToString();
                 dtDOC.Text = emp.DateOfConfirmation.ToString();
                 txtFirstName.Text = emp.FirstName;
@@ -167,11 +168,11 @@ namespace lorvonex
                 txtUan.Text = emp.Uan;
                 txtEsiNo.Text = emp.EsiNo;
 
+                dtDOM.SelectedDate = emp.DateOfMarriage;
                 if (emp.IsMarried)
                 {
                     rdMarried.IsChecked = true;
                     dtDOM.IsEnabled = true;
-                    if (emp.DateOfMarriage != null) dtDOM.SelectedDate = emp.DateOfMarriage;
                 }
                 else
                 {
