@@ -1222,6 +1222,7 @@ namespace lorvonex
                     _context.Relatives.RemoveRange(_context.Relatives.Where(a => a.EmployeeId == EmployeeId).ToList());
                     _context.Salaries.RemoveRange(_context.Salaries.Where(a => a.EmployeeId == EmployeeId).ToList());
                     _context.SalaryCaptures.RemoveRange(_context.SalaryCaptures.Where(a => a.EmployeeId == EmployeeId).ToList());
+                    _context.WorkProfiles.RemoveRange(_context.WorkProfiles.Where(a => a.EmployeeId == EmployeeId).ToList());
                     _context.Employees.Remove(emp);
                     _context.SaveChanges();
                     MessageBox.Show("Employee successfully deleted", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
