@@ -248,7 +248,8 @@ namespace lorvonex
                     return;
                 }
 
-                ctx.AttendancePunchSlots.RemoveRange(ctx.AttendancePunchSlots.Where(a => a.Start >= per.DateStart && a.End <= per.DateEnd).ToList());
+                DateTime dayAfterEnd = per.DateEnd.AddDays(1);
+                ctx.AttendancePunchSlots.RemoveRange(ctx.AttendancePunchSlots.Where(a => a.Start >= per.DateStart && a.End < dayAfterEnd).ToList());
                 ctx.SaveChanges();
 
                 ctx.AttendanceTimeSummaries.RemoveRange(ctx.AttendanceTimeSummaries.Where(a => a.Date >= per.DateStart && a.Date <= per.DateEnd).ToList());
@@ -267,6 +268,7 @@ namespace lorvonex
                 ctx.SaveChanges();
 
                 ctx.PfComputations.RemoveRange(ctx.PfComputations.Where(a => a.PeriodId == per.Id).ToList());
+                ctx.PfComputationArrears.RemoveRange(ctx.PfComputationArrears.Where(a => a.PeriodId == per.Id).ToList());
                 ctx.SaveChanges();
 
                 ctx.IncomeTaxComputations.RemoveRange(ctx.IncomeTaxComputations.Where(a => a.PeriodId == per.Id).ToList());
@@ -303,7 +305,8 @@ namespace lorvonex
                 ctx.MonthSummaries.RemoveRange(ctx.MonthSummaries.Where(a => a.PeriodId == per.Id).ToList());
                 ctx.SaveChanges();
 
-                ctx.AttendancePunchSlots.RemoveRange(ctx.AttendancePunchSlots.Where(a => a.Start >= per.DateStart && a.End <= per.DateEnd).ToList());
+                DateTime dayAfterEnd = per.DateEnd.AddDays(1);
+                ctx.AttendancePunchSlots.RemoveRange(ctx.AttendancePunchSlots.Where(a => a.Start >= per.DateStart && a.End < dayAfterEnd).ToList());
                 ctx.SaveChanges();
 
                 ctx.AttendanceTimeSummaries.RemoveRange(ctx.AttendanceTimeSummaries.Where(a => a.Date >= per.DateStart && a.Date <= per.DateEnd).ToList());
@@ -316,6 +319,7 @@ namespace lorvonex
                 ctx.SaveChanges();
 
                 ctx.PfComputations.RemoveRange(ctx.PfComputations.Where(a => a.PeriodId == per.Id).ToList());
+                ctx.PfComputationArrears.RemoveRange(ctx.PfComputationArrears.Where(a => a.PeriodId == per.Id).ToList());
                 ctx.SaveChanges();
 
                 ctx.IncomeTaxComputations.RemoveRange(ctx.IncomeTaxComputations.Where(a => a.PeriodId == per.Id).ToList());
@@ -324,7 +328,7 @@ namespace lorvonex
                 ctx.ProfTaxComputations.RemoveRange(ctx.ProfTaxComputations.Where(a => a.PeriodId == per.Id).ToList());
                 ctx.SaveChanges();
 
-                ctx.AttendancePunches.RemoveRange(ctx.AttendancePunches.Where(a => a.TimeStamp >= per.DateStart && a.TimeStamp <= per.DateEnd).ToList());
+                ctx.AttendancePunches.RemoveRange(ctx.AttendancePunches.Where(a => a.TimeStamp >= per.DateStart && a.TimeStamp < dayAfterEnd).ToList());
                 ctx.SaveChanges();
 
                 ctx.AttendanceCaptures.RemoveRange(ctx.AttendanceCaptures.Where(a => a.Date >= per.DateStart && a.Date <= per.DateEnd).ToList());
