@@ -110,6 +110,7 @@ namespace lorvonex
                         PerkMonth += (context.Salaries.Where(a => a.EmployeeId == emp.Id && a.IsActive == true && PerkCompIds.Contains(a.ComponentId) && FixedCompIds.Contains(a.ComponentId)).Select(a => a.Amount).DefaultIfEmpty(0).Sum()) * PeriodPos;
                         ProfitMonth += (context.Salaries.Where(a => a.EmployeeId == emp.Id && a.IsActive == true && ProfitCompIds.Contains(a.ComponentId) && FixedCompIds.Contains(a.ComponentId)).Select(a => a.Amount).DefaultIfEmpty(0).Sum()) * PeriodPos;
                     }
+                    SalaryMonth += context.IncomeTaxDeclarations.Where(a => a.EmployeeId == emp.Id && a.FyYearEnd == FyEndDate && a.Code == IncomeTaxCodes.Code.INC_PREV_EMP.ToString()).Select(a => a.Amount).DefaultIfEmpty(0).Sum();
 
                     context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 1, Description = "Salary u/s 171", SubAmount = (int)SalaryMonth });
                     if (PerkMonth > 0) context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 2, Description = "Salary u/s 172 (Perks)", SubAmount = (int)PerkMonth });
@@ -212,13 +213,13 @@ namespace lorvonex
 
                     context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 17, Description = IncomeTaxCodes.GetName(IncomeTaxCodes.Code._80C_EPF), SubSubAmount = PfEmployee });
 
-                    int totalChapVIAded = PfEmployee;
+                    int totalChapVIAded = 0;
 
 
                     // IncomeTax Declarations
-                    foreach (var headItem in context.IncomeTaxDeductionLimits.AsNoTracking().Where(a => a.IsActive == true && string.IsNullOrEmpty(a.HeadCode) == false).ToList())
+                    foreach (var headItem in context.IncomeTaxDeductionLimits.AsNoTracking().Where(a => a.IsActive == true && string.IsNullOrEmpty(a.HeadCode) == false).ToList().DistinctBy(a => a.HeadCode))
                     {
-                        int headItemTotalDec = 0;
+                        int headItemTotalDec = headItem.HeadCode == IncomeTaxCodes.Code._80CX.ToString() ? PfEmployee : 0;
                         foreach (var item in context.IncomeTaxDeclarations.Where(a => a.HeadCode == headItem.HeadCode && a.FyYearEnd == FyEndDate && a.EmployeeId == emp.Id && a.Amount > 0).ToList())
                         {
                             headItemTotalDec += item.Amount;
@@ -228,6 +229,7 @@ namespace lorvonex
                         var headItemAllowedLimit = context.IncomeTaxHeadLimits.Where(a => a.FyEndDate == FyEndDate && a.Code == headItem.HeadCode).Select(a => a.Limit).DefaultIfEmpty(0).Sum();
                         var amount = (headItemAllowedLimit > 0 && headItemTotalDec > headItemAllowedLimit) ? (int)headItemAllowedLimit : headItemTotalDec;
                         if (amount > 0) context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 18, Description = IncomeTaxCodes.NameFromString(headItem.HeadCode), SubSubAmount = headItemTotalDec, SubAmount = amount });
+                        if (!AltScheme) totalChapVIAded += amount;
                     }
 
                     foreach (var item in context.IncomeTaxDeductionLimits.AsNoTracking().Where(a => a.IsActive == true && string.IsNullOrEmpty(a.HeadCode)).ToList())
@@ -268,7 +270,7 @@ namespace lorvonex
 
                     context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 24, Description = "Surcharge", Amount = surchargeAmt });
 
-                    int cess = (int)((grossTax + surchargeAmt) * 0.04M);
+                    int cess = (int)((grossTax - rebate + surchargeAmt) * 0.04M);
                     context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 25, Description = "Health & Education Cess", Amount = cess });
 
                     var netTax = (grossTax - rebate + surchargeAmt + cess);
@@ -283,6 +285,7 @@ namespace lorvonex
                     context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 28, Description = "Tax Payable", Amount = incomeTax });
 
                     var taxPaidMonth = (context.MonthSalaries.Where(a => PeriodIds.Contains(a.PeriodId) && a.EmployeeId == emp.Id && a.DeductionId != null && a.DeductionId == DeductionId).Select(a => a.Amount).DefaultIfEmpty(0).Sum());
+                    taxPaidMonth += context.IncomeTaxDeclarations.Where(a => a.EmployeeId == emp.Id && a.FyYearEnd == FyEndDate && a.Code == IncomeTaxCodes.Code.TDS_PREV_EMP.ToString()).Select(a => a.Amount).DefaultIfEmpty(0).Sum();
                     context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 29, Description = "Tax already deducted for current year", Amount = (int)taxPaidMonth });
 
                     // Tax Remaining
