@@ -170,8 +170,7 @@ namespace lorvonex
                         { new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 8, Description = "Net Salary", Amount = (int)SalaryRunning } }
                     });
 
-                    decimal exemptEA = context.MonthSalaries.Where(a => a.EmployeeId == emp.Id && PeriodIds.Contains(a.PeriodId) && a.ComponentId != null && EntAllCompIds.Contains((int)a.ComponentId)).Select(a => a.Amount).DefaultIfEmpty(0).Sum();
-                    context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 9, Description = "Entertainment Allowance", Amount = (int)exemptEA });
+                    decimal exemptEA = AltScheme ? 0 : context.MonthSalaries.Where(a => a.EmployeeId == emp.Id && PeriodIds.Contains(a.PeriodId) && a.ComponentId != null && EntAllCompIds.Contains((int)a.ComponentId)).Select(a => a.Amount).DefaultIfEmpty(0).Sum();
 
                     decimal profTax = 0;
                     if (!AltScheme)
@@ -187,6 +186,7 @@ namespace lorvonex
                         }
                         context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 10, Description = "Professional Tax", Amount = (int)profTax });
                     }
+                    context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 9, Description = "Entertainment Allowance", Amount = (int)exemptEA });
 
                     SalaryRunning -= exemptEA + profTax;
 
@@ -292,7 +292,7 @@ namespace lorvonex
                     var taxRem = incomeTax - (int)taxPaidMonth;
                     context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 30, Description = "Tax remaining to be deducted for current year", Amount = taxRem });
 
-                    var taxPerMonth = (PeriodPos > 0 ? taxRem / PeriodPos : taxRem / (PeriodPos + 1));
+                    var taxPerMonth = taxRem / (PeriodPos + 1);
                     taxPerMonth = taxPerMonth - surchargeAmt / 12 - cess / 12;
                     context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 31, Description = "Income Tax deduction for the month", Amount = taxPerMonth });
 
@@ -308,6 +308,7 @@ namespace lorvonex
                     var taxE = (context.MonthSalaries.Where(a => a.PeriodId == this.period.Id && a.EmployeeId == emp.Id && a.ComponentId != null).Select(a => a.Amount).DefaultIfEmpty(0).Sum());
                     taxE -= (context.MonthSalaries.Where(a => a.PeriodId == this.period.Id && a.EmployeeId == emp.Id && a.DeductionId != null).Select(a => a.Amount).DefaultIfEmpty(0).Sum());
                     if (monthlyDed > taxE) monthlyDed = (int)taxE;
+                    if (monthlyDed < 0) monthlyDed = 0;
                     context.SaveChanges();
 
                     using (var context1 = new AppDbContext())
