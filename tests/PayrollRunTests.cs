@@ -78,14 +78,22 @@ namespace lorvonex.Tests
         [Fact]
         public void PfWagesAreCappedWithoutTheLoanOrASeniorsPensionAndEsiSkipsWagesOverTheCeiling()
         {
-            // A member of 64 (senior age 58, senior pension 0 %) who is paid out a loan in the period.
+            // A member of 64 (senior age 58, senior pension 0 %) who is paid out a loan in the period, its first
+            // installment due at the period's end (the loan window saves the installments, not the disbursal).
             var empId = Setup(30000, 0, new DateTime(2020, 1, 1));
+            int loanDedId;
             using (var db = new AppDbContext())
             {
                 var rate = db.PfRates.First();
                 rate.EmployeePfMaxSalary = rate.EmployerPfMaxSalary = rate.EmployerPensionMaxSalary = rate.EdliMaxSalary = 15000;
                 db.Employees.Find(empId).DateOfBirth = new DateTime(1960, 1, 1);
-                db.Loans.Add(new Loan { EmployeeId = empId, LoanAmount = 50000, InterestMethod = "Flat", PaymentDate = new DateTime(2024, 4, 10), DeductionStartDate = new DateTime(2024, 5, 1) });
+                var loanDed = db.Deductions.Single(a => a.SysCode == "LOAN");
+                loanDed.IsActive = true;
+                loanDedId = loanDed.Id;
+                var loan = db.Loans.Add(new Loan { EmployeeId = empId, LoanAmount = 50000, InterestMethod = "Z", PaymentDate = new DateTime(2024, 4, 10), DeductionStartDate = new DateTime(2024, 4, 30) });
+                db.SaveChanges();
+                foreach (var date in new[] { new DateTime(2024, 4, 30), new DateTime(2024, 5, 30) })
+                    db.LoanDeductions.Add(new LoanDeduction { LoanId = loan.Id, EmployeeId = empId, DeductionDate = date, Principal = 25000, Amount = 25000 });
                 db.SaveChanges();
             }
 
@@ -96,6 +104,7 @@ namespace lorvonex.Tests
                 var pf = db.PfComputations.Single();
                 Assert.Equal((30000, 15000, 1800, 1800, 15000, 0, 0), (pf.GrossWages, pf.PfWages, pf.EmployeeAmount, pf.EmployerAmount, pf.EdliWages, pf.PensionWages, pf.PensionAmount));
                 Assert.Empty(db.EsiComputations);
+                Assert.Equal(25000, db.MonthSalaries.Single(a => a.PeriodId == 1 && a.DeductionId == loanDedId).Amount);
             }
         }
 

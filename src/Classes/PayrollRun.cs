@@ -381,10 +381,8 @@ namespace lorvonex.Classes
 
                     if (loanDed != null)
                     {
-                        // The first row of a loan's schedule is its payment (see winTrnLoanNew), not an installment.
-                        var installments = db.Loans.Where(a => a.EmployeeId == emp.Id).ToList()
-                            .SelectMany(l => db.LoanDeductions.Where(a => a.LoanId == l.Id).OrderBy(a => a.Id).ToList().Skip(1))
-                            .Where(a => a.DeductionDate >= period.DateStart && a.DeductionDate < end).Sum(a => a.Amount);
+                        var installments = db.LoanDeductions.Where(a => a.EmployeeId == emp.Id && a.DeductionDate >= period.DateStart && a.DeductionDate < end)
+                            .Select(a => a.Amount).DefaultIfEmpty(0).Sum();
                         if (installments != 0) Add(db, emp.Id, null, loanDed.Id, installments, 1, Math.Round(installments, 2));
                     }
                 }

@@ -82,7 +82,7 @@ namespace lorvonex
 
             decimal numInst;
 
-            if (!decimal.TryParse(numInstNo.Text, out numInst))
+            if (!decimal.TryParse(numInstNo.Text, out numInst) || numInst <= 0)
             {
                 MessageBox.Show("Please enter numeric value in number of installements", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                 numInstNo.Focus();
@@ -180,7 +180,8 @@ namespace lorvonex
                 db.Loans.Add(loan);
                 db.SaveChanges();
 
-                foreach (var l in schedule)
+                // the schedule's first row is the disbursal, not a deduction
+                foreach (var l in schedule.Skip(1))
                 {
                     LoanDeduction ld = new LoanDeduction
                     {

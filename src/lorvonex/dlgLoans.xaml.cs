@@ -132,8 +132,9 @@ namespace lorvonex
                     LoadData();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show("The loan could not be deleted.\n" + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
