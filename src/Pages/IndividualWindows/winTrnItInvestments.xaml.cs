@@ -187,6 +187,7 @@ namespace lorvonex
             try
             {
                 using (AppDbContext db = new AppDbContext())
+                using (var transaction = db.Database.BeginTransaction())
                 {
                     var oldList = db.IncomeTaxDeclarations.Where(a => a.EmployeeId == EmployeeId && a.FyYearEnd == fyEndDate).ToList();
                     db.IncomeTaxDeclarations.RemoveRange(oldList);
@@ -216,11 +217,13 @@ namespace lorvonex
                     db.SaveChanges();
                     db.IncomeTaxDeclarations.Add(new IncomeTaxDeclaration() { EmployeeId = EmployeeId, FyYearEnd = fyEndDate, Code = IncomeTaxCodes.Code.ALT_SCHEME.ToString(), Amount = (chkNewScheme.IsChecked==true ? 1 : 0) });
                     db.SaveChanges();
+                    transaction.Commit();
                 }
                 EnVar.toastNotifier.ShowSuccess("Investments successfully saved");
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                EnVar.toastNotifier.ShowError("Investments could not be saved. " + ex.Message);
             }
         }
 

@@ -121,7 +121,7 @@ namespace lorvonex
                 using (var db = new AppDbContext())
                 {
                     int LocationId = (int)cmblocation.SelectedValue;
-                    int ComponentId = (int)cmbSalComp.SelectedValue;
+                    int ComponentId = emp.compid;
                     var existrec = (from a in db.SalaryCaptures where a.PeriodId == period.Id && a.ComponentId == ComponentId && a.EmployeeId == emp.empid select a).FirstOrDefault();
 
                     if (emp.units <= 0)
@@ -196,6 +196,7 @@ namespace lorvonex
                         MessageBox.Show("Data successfully copied for: " + RecordsFound.ToString() + " records", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
                         btnSave.IsEnabled = true;
                         btnReset.IsEnabled = true;
+                        UnsavedChanges = true;
                     }
                     else MessageBox.Show("No data could be found to copy", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                 }

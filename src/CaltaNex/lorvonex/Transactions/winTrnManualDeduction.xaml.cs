@@ -120,7 +120,7 @@ namespace lorvonex
             }
 
             int LocationId = (int)this.cmblocation.SelectedValue;
-            int DeductionId = (int)this.cmbDeduction.SelectedValue;
+            int DeductionId = this.gridItems.First().dedid;
             foreach (GridItem emp in this.gridItems)
             {
                 using (AppDbContext ctx1 = new AppDbContext())
@@ -210,6 +210,7 @@ namespace lorvonex
                         MessageBox.Show("Data successfully copied for: " + resultCounter.ToString() + " records", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
                         this.btnSave.IsEnabled = true;
                         this.btnReset.IsEnabled = true;
+                        this.UnsavedChanges = true;
                         return;
                     }
 
