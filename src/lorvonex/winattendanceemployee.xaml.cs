@@ -276,6 +276,8 @@ namespace lorvonex
             lblProgress.Content = "Removing old records...";
 
             this.HalfDay = chkShowHalfDay.IsChecked == true ? true : false;
+            btnSave.IsEnabled = false;
+            btnCancel.IsEnabled = false;
 
             BackgroundWorker backgroundWorker = new BackgroundWorker();
             backgroundWorker.DoWork += SaveChangesAsync;
@@ -287,18 +289,16 @@ namespace lorvonex
         {
             try
             {
-                // Remove existing attendance records
+                // Remove existing attendance records; they stay if the new ones cannot all be saved
                 using (AppDbContext _context = new AppDbContext())
+                using (var transaction = _context.Database.BeginTransaction())
                 {
                     _context.AttendanceCaptures.RemoveRange(_context.AttendanceCaptures.Where(a => a.Date >= period.DateStart && a.Date <= period.DateEnd && a.EmployeeId == employee.Id).ToList());
                     _context.SaveChanges();
-                }
-                
-                // Save the values
-                int RecordNumber = 0;
-                foreach (var att in attData.Where(a => a.att1id != null))
-                {
-                    using (AppDbContext _context = new AppDbContext())
+
+                    // Save the values
+                    int RecordNumber = 0;
+                    foreach (var att in attData.Where(a => a.att1id != null))
                     {
                         _context.AttendanceCaptures.Add(new AttendanceCapture()
                         {
@@ -313,16 +313,17 @@ namespace lorvonex
                         });
 
                         _context.SaveChanges();
+
+                        RecordNumber++;
+                        this.Dispatcher.Invoke(() =>
+                        {
+                            int prog = Convert.ToInt32((RecordNumber * 100)/attData.Count);
+                            prog1.Value = prog;
+                            lblProgress.Content = "Record " + RecordNumber.ToString() + " of " + attData.Count.ToString() + " processed (" + prog.ToString() + "%)";
+                        });
+
                     }
-
-                    RecordNumber++;
-                    this.Dispatcher.Invoke(() =>
-                    {
-                        int prog = Convert.ToInt32((RecordNumber * 100)/attData.Count);
-                        prog1.Value = prog;
-                        lblProgress.Content = "Record " + RecordNumber.ToString() + " of " + attData.Count.ToString() + " processed (" + prog.ToString() + "%)";
-                    });
-
+                    transaction.Commit();
                 }
             }
             catch(Exception ex)

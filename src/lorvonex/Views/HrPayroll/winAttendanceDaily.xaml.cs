@@ -265,6 +265,8 @@ namespace lorvonex
             lblProgress.Content = "Removing old records...";
 
             HalfDay = (chkShowHalfDay.IsChecked == true);
+            btnSave.IsEnabled = false;
+            btnCancel.IsEnabled = false;
 
             BackgroundWorker bg = new BackgroundWorker();
             bg.DoWork += new DoWorkEventHandler(SaveChangesAsync);
@@ -281,6 +283,7 @@ namespace lorvonex
                 foreach (var att in attData.Where(a => a.att1id.HasValue))
                 {
                     using (var db = new AppDbContext())
+                    using (var transaction = db.Database.BeginTransaction())
                     {
                         db.AttendanceCaptures.RemoveRange(
                             db.AttendanceCaptures.Where(a => a.Date == Date && a.EmployeeId == att.empid).ToList());
@@ -297,6 +300,7 @@ namespace lorvonex
                             Comments = "User Marked"
                         });
                         db.SaveChanges();
+                        transaction.Commit();
                     }
                     RecordNumber += 1;
 
