@@ -319,8 +319,7 @@ namespace lorvonex
                     }
 
                     if (string.IsNullOrWhiteSpace(txtAccessMDWPath.Text) &&
-                        !string.IsNullOrWhiteSpace(txtAccessUser.Text) &&
-                        !string.IsNullOrWhiteSpace(txtAccessPassword.Password))
+                        !string.IsNullOrWhiteSpace(txtAccessUser.Text))
                     {
                         var builder = new OleDbConnectionStringBuilder
                         {
@@ -333,8 +332,7 @@ namespace lorvonex
                     }
 
                     if (!string.IsNullOrWhiteSpace(txtAccessMDWPath.Text) &&
-                        !string.IsNullOrWhiteSpace(txtAccessUser.Text) &&
-                        !string.IsNullOrWhiteSpace(txtAccessPassword.Password))
+                        !string.IsNullOrWhiteSpace(txtAccessUser.Text))
                     {
                         var builder = new OleDbConnectionStringBuilder
                         {

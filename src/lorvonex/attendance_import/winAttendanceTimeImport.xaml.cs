@@ -530,12 +530,12 @@ namespace lorvonex
                     conn.ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + setting.AccessMdbPath + ";Mode=Share Deny None";
                 }
 
-                if (string.IsNullOrWhiteSpace(setting.AccessMdwPath) && !string.IsNullOrWhiteSpace(setting.AccessUsername) && !string.IsNullOrWhiteSpace(setting.AccessPassword))
+                if (string.IsNullOrWhiteSpace(setting.AccessMdwPath) && !string.IsNullOrWhiteSpace(setting.AccessUsername))
                 {
                     conn.ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + setting.AccessMdbPath + ";User Id=" + setting.AccessUsername + ";Jet OLEDB:Database Password=" + setting.AccessPassword;
                 }
 
-                if (!string.IsNullOrWhiteSpace(setting.AccessMdwPath) && !string.IsNullOrWhiteSpace(setting.AccessUsername) && !string.IsNullOrWhiteSpace(setting.AccessPassword))
+                if (!string.IsNullOrWhiteSpace(setting.AccessMdwPath) && !string.IsNullOrWhiteSpace(setting.AccessUsername))
                 {
                     conn.ConnectionString = "Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + setting.AccessMdbPath + ";Jet OLEDB:System database=" + setting.AccessMdwPath + ";User Id=" + setting.AccessUsername + ";Password=" + setting.AccessPassword;
                 }

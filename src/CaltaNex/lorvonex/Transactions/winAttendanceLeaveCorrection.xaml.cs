@@ -128,7 +128,7 @@ namespace lorvonex
             using (AppDbContext ctx = new AppDbContext())
             {
                 int LocationId = (int)this.cmbLocation.SelectedValue;
-                int AttendanceId = (int)this.cmbLeave.SelectedValue;
+                int AttendanceId = this.gridItems.First().compid;
                 foreach (GridItem emp in this.gridItems)
                 {
                         AttendanceCorrection corr = ctx.AttendanceCorrections
