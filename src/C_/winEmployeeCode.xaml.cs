@@ -131,9 +131,9 @@ namespace lorvonex
                     EnVar.toastNotifier.ShowInformation("Employee codes updated successfully");
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-                //ignore
+                MessageBox.Show("Employee codes could not be updated.\n" + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 

@@ -443,6 +443,11 @@ namespace lorvonex
                         MessageBox.Show("Employee record was not found. Please close and open again.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;
                     }
+                    if ((from ms in _context.MonthSalaries join p in _context.Periods on ms.PeriodId equals p.Id where ms.EmployeeId == EmployeeId && p.DateStart < newDate select ms.Id).Any())
+                    {
+                        MessageBox.Show("Employee has been paid in a period prior to the new date of joining. Date of joining cannot be changed.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        return;
+                    }
                     emp.DateOfJoining = newDate;
                     _context.Entry(emp).State = EntityState.Modified;
                     foreach (WorkProfile wp in _context.WorkProfiles.Where(a => a.EmployeeId == EmployeeId && a.StartDate == OldDate).ToList())

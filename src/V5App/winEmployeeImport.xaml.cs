@@ -141,7 +141,14 @@ namespace lorvonex
             btnSave.IsEnabled = false;
             btnCheck.IsEnabled = false;
             btnClose.IsEnabled = false;
-            await System.Threading.Tasks.Task.Run(() => CheckEmp(false));
+            try
+            {
+                await System.Threading.Tasks.Task.Run(() => CheckEmp(false));
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("The records could not be checked. \n" + ex.Message, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
             btnBrowse.IsEnabled = true;
             btnClear.IsEnabled = true;
             btnSave.IsEnabled = true;
@@ -162,7 +169,14 @@ namespace lorvonex
             btnSave.IsEnabled = false;
             btnCheck.IsEnabled = false;
             btnClose.IsEnabled = false;
-            await System.Threading.Tasks.Task.Run(() => CheckEmp(true));
+            try
+            {
+                await System.Threading.Tasks.Task.Run(() => CheckEmp(true));
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("The records could not be imported. \n" + ex.Message, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+            }
             btnBrowse.IsEnabled = true;
             btnClear.IsEnabled = true;
             btnSave.IsEnabled = true;

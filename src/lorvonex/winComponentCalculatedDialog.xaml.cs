@@ -63,6 +63,7 @@ namespace lorvonex
             try
             {
                 using (AppDbContext ds = new AppDbContext())
+                using (var transaction = ds.Database.BeginTransaction())
                 {
                     ds.CalculatedComponentSettings.RemoveRange(ds.CalculatedComponentSettings.Where(a => a.ComponentId == ComponentId).ToList());
                     ds.SaveChanges();
@@ -74,6 +75,7 @@ namespace lorvonex
                             ds.SaveChanges();
                         }
                     }
+                    transaction.Commit();
                 }
             }
             catch (Exception ex)
