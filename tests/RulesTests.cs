@@ -37,6 +37,8 @@ namespace lorvonex.Tests
         {
             Assert.Equal("Rupees One Lac Twenty Three Thousand Four Hundred Fifty Six And Paise Fifty Only", Functions.AmountInWords(123456.50m, "Rupees "));
             Assert.Equal("Rupees  Zero Only", Functions.AmountInWords(0m, "Rupees "));
+            Assert.Equal("Rupees Twelve Crore Thirty Four Lac Fifty Six Thousand Seven Hundred Eighty Nine Only", Functions.AmountInWords(123456789m, "Rupees "));
+            Assert.Equal("Rupees One Hundred Twenty Five Crore  Only", Functions.AmountInWords(1250000000m, "Rupees "));
             Assert.Equal("12,34,567.89", Functions.FormatNumber(1234567.891m));
             Assert.Equal("(1,234.50)", Functions.FormatNumber(-1234.5m));
             Assert.Equal("-", Functions.FormatNumber(0m, dashIfZero: true));

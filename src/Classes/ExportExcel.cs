@@ -42,6 +42,12 @@ namespace lorvonex.Classes
                 foreach (var item in items)
                 {
                     IRow newRow = sheet1.CreateRow(rowcounter);
+                    // a virtualized grid makes a row's cells only when the row is in view
+                    if (grid.ItemContainerGenerator.ContainerFromItem(item) == null)
+                    {
+                        grid.ScrollIntoView(item);
+                        grid.UpdateLayout();
+                    }
 
                     int columnCounter = 0;
                     foreach (var column in grid.Columns)

@@ -180,8 +180,13 @@ namespace lorvonex.Classes {
 				thePart = System.Math.Truncate(number).ToString();
 				theDecPart = System.Math.Truncate((number - System.Math.Truncate(number)) * 100).ToString();
 
+				if (thePart.Length > 7) {
+					finalValue = finalValue + AmountInWords(System.Convert.ToDecimal(thePart.Substring(0, thePart.Length - 7)), "").Replace(" Only", "").TrimEnd() + " Crore ";
+					thePart = thePart.Substring(thePart.Length - 7, 7);
+				}
 				if (thePart.Length > 5 && thePart.Length < 8) {
-					finalValue = finalValue + ToWords(thePart.Substring(0, thePart.Length - 5)) + " Lac ";
+					if (thePart.Substring(0, thePart.Length - 5).Trim('0') != "")
+						finalValue = finalValue + ToWords(thePart.Substring(0, thePart.Length - 5)) + " Lac ";
 					thePart = thePart.Substring(thePart.Length - 5, 5);
 				}
 				if (thePart.Length > 3) {

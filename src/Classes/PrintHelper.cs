@@ -425,7 +425,7 @@ namespace lorvonex.Classes
                 else if (col.alignment == 1) //center
                 {
                     var x = RepeatText(" ", (col.width - col.text.Length) / 2);
-                    str = str + x + col.text + x;
+                    str = str + x + col.text + RepeatText(" ", col.width - col.text.Length - x.Length);
                 }
                 else //right
                 {

@@ -64,6 +64,7 @@ namespace lorvonex
                     {
                         lblperiod.Content = period.Name;
                         gridData.ItemsSource = null;
+                        dataItems.Clear();
                     }
                 }
             }
@@ -82,6 +83,7 @@ namespace lorvonex
                     {
                         lblperiod.Content = period.Name;
                         gridData.ItemsSource = null;
+                        dataItems.Clear();
                     }
                 }
             }
