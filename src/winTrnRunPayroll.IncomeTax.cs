@@ -76,7 +76,7 @@ namespace lorvonex
                 using (var context = new AppDbContext())
                 {
                     context.IncomeTaxComputations.RemoveRange(context.IncomeTaxComputations.Where(a => a.EmployeeId == emp.Id && a.PeriodId == this.period.Id).ToList());
-                    if (!LocationIds.Contains(emp.LocationdId))
+                    if (!LocationIds.Contains(emp.LocationId))
                     {
                         continue;
                     }
@@ -84,8 +84,8 @@ namespace lorvonex
                     var AltScheme = false;
                     string code = IncomeTaxCodes.Code.ALT_SCHEME.ToString();
 
-                    var db = context.IncomeTaxDeclarations.AsNoTracking().Where(a => a.EmployeeId == emp.Id && a.FyYearEnd == FyEndDate && a.Code == code).FirstOrDefault();
-                    if (db != null && db.Amount > 0)
+                    var altSchemeDeclaration = context.IncomeTaxDeclarations.AsNoTracking().Where(a => a.EmployeeId == emp.Id && a.FyYearEnd == FyEndDate && a.Code == code).FirstOrDefault();
+                    if (altSchemeDeclaration != null && altSchemeDeclaration.Amount > 0)
                         AltScheme = true;
 
                     var EmpCat = "J";
@@ -96,7 +96,7 @@ namespace lorvonex
                     }
 
 
-                    if (context.Locations.Where(a => a.Id == emp.LocationdId && a.ITaxApplicable == true).Count() == 0)
+                    if (context.Locations.Where(a => a.Id == emp.LocationId && a.ITaxApplicable == true).Count() == 0)
                     {
                         continue;
                     }
@@ -305,9 +305,9 @@ namespace lorvonex
                     var monthlyDed = taxPerMonth + surchg + cessAmt;
                     context.IncomeTaxComputations.Add(new IncomeTaxComputation { PeriodId = period.Id, EmployeeId = emp.Id, SerialNo = 34, Description = "Total tax deduction for the month", Amount = monthlyDed });
 
-                    var taxE = (context.MonthSalaries.Where(a => a.PeriodId == this.period.Id && a.EmployeeId == emp.Id && a.ComponentId != null).Select(a => a.Amount).DefaultIfEmpty(0).Sum());
-                    taxE -= (context.MonthSalaries.Where(a => a.PeriodId == this.period.Id && a.EmployeeId == emp.Id && a.DeductionId != null).Select(a => a.Amount).DefaultIfEmpty(0).Sum());
-                    if (monthlyDed > taxE) monthlyDed = (int)taxE;
+                    var netPay = (context.MonthSalaries.Where(a => a.PeriodId == this.period.Id && a.EmployeeId == emp.Id && a.ComponentId != null).Select(a => a.Amount).DefaultIfEmpty(0).Sum());
+                    netPay -= (context.MonthSalaries.Where(a => a.PeriodId == this.period.Id && a.EmployeeId == emp.Id && a.DeductionId != null).Select(a => a.Amount).DefaultIfEmpty(0).Sum());
+                    if (monthlyDed > netPay) monthlyDed = (int)netPay;
                     if (monthlyDed < 0) monthlyDed = 0;
                     context.SaveChanges();
 

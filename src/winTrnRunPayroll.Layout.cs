@@ -9,9 +9,6 @@ using System.ComponentModel.DataAnnotations;
 
 namespace lorvonex
 {
-    /// <summary>
-    /// Interaction logic for winTrnRunPayroll.xaml
-    /// </summary>
     public partial class winTrnRunPayroll : Window
     {
         private bool _contentLoaded;
@@ -93,7 +90,7 @@ namespace lorvonex
             public DateTime DateOfJoining;
             public DateTime? DateOfExit;
             public int DepartmentId;
-            public int LocationdId;
+            public int LocationId;
             public bool LocationMetro;
             public string LocationState;
             public int ShiftId;

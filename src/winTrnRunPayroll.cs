@@ -13,9 +13,6 @@ using System.Windows.Threading;
 
 namespace lorvonex
 {
-    /// <summary>
-    /// Interaction logic for winTrnRunPayroll.xaml
-    /// </summary>
     public partial class winTrnRunPayroll : Window
     {
         private Period period;
@@ -96,7 +93,7 @@ namespace lorvonex
             run.Run(() => IncomeTaxFy202021(run.Employees.Select(a => new EmployeeDTO
             {
                 Id = a.Id, Name = a.Name, Gender = a.Gender, DateOfBirth = a.DateOfBirth, DateOfJoining = a.DateOfJoining, DateOfExit = a.DateOfExit,
-                DepartmentId = a.DepartmentId, LocationdId = a.LocationId, LocationMetro = a.LocationMetro, LocationState = a.LocationState,
+                DepartmentId = a.DepartmentId, LocationId = a.LocationId, LocationMetro = a.LocationMetro, LocationState = a.LocationState,
                 ShiftId = a.ShiftId, TotalDays = a.TotalDays, PaidDays = a.PaidDays
             }).ToList()));
         }
