@@ -24,7 +24,7 @@ namespace lorvonex
             InitializeComponent();
         }
 
-        private void Window_Loaded(object sender, RoutedEventArgs e)
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             using (AppDbContext ctx = new AppDbContext())
             {

@@ -29,7 +29,7 @@ namespace lorvonex
         Models.Period period;
         List<GridItem> gridItems;
 
-        private void Window_Loaded(object sender, RoutedEventArgs e)
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             using (AppDbContext db = new AppDbContext())
             {
