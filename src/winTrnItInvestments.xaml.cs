@@ -103,10 +103,10 @@ namespace lorvonex
                     var investList = db.IncomeTaxDeclarations.Where(a => a.EmployeeId == EmployeeId && a.FyYearEnd == fyEndDate).ToList();
                     foreach (IncomeTaxDeclaration item in investList)
                     {
-                        foreach (var item2 in gridItems)
+                        foreach (var gridItem in gridItems)
                         {
-                            if (item2.code == item.Code)
-                                item2.invested = item.Amount;
+                            if (gridItem.code == item.Code)
+                                gridItem.invested = item.Amount;
                         }
 
                         if (item.Code == IncomeTaxCodes.Code.INC_PREV_EMP.ToString()) numPrevInc.Text = item.Amount.ToString();

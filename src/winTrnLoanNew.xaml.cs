@@ -11,7 +11,7 @@ using System.Windows.Input;
 namespace lorvonex
 {
     /// <summary>
-    /// Interaction logic for WinTrnLoanNew.xaml
+    /// Interaction logic for winTrnLoanNew.xaml
     /// </summary>
     public partial class winTrnLoanNew : Window
     {

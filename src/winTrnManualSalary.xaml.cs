@@ -143,16 +143,16 @@ namespace lorvonex
             {
                 using (AppDbContext db = new AppDbContext())
                 {
-                    var pccs = db.SalaryCaptures.Where(a => a.PeriodId == period.Id && a.ComponentId == ComponentId && a.EmployeeId == emp.empid && a.IsArrear==IsArrear).FirstOrDefault();
+                    var pcc = db.SalaryCaptures.Where(a => a.PeriodId == period.Id && a.ComponentId == ComponentId && a.EmployeeId == emp.empid && a.IsArrear==IsArrear).FirstOrDefault();
                     if (emp.amount <= 0)
                     {
-                        if (pccs == null) continue;
-                        db.SalaryCaptures.Remove(pccs);
+                        if (pcc == null) continue;
+                        db.SalaryCaptures.Remove(pcc);
                         db.SaveChanges();
                         continue;
                     }
 
-                    if (pccs == null)
+                    if (pcc == null)
                     {
                         Models.SalaryCapture pc = new Models.SalaryCapture()
                         {
@@ -167,9 +167,9 @@ namespace lorvonex
                     }
                     else
                     {
-                        pccs.Rate = emp.amount;
-                        pccs.Units = 1;
-                        db.Entry(pccs).State = System.Data.Entity.EntityState.Modified;
+                        pcc.Rate = emp.amount;
+                        pcc.Units = 1;
+                        db.Entry(pcc).State = System.Data.Entity.EntityState.Modified;
                     }
                     db.SaveChanges();
                 }
