@@ -100,7 +100,7 @@ namespace lorvonex
                     wb.Write(file);
                 }
 
-                if (File.Exists(fileName)) Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true }); ;
+                if (File.Exists(fileName)) Process.Start(new ProcessStartInfo(fileName) { UseShellExecute = true });
             }
             catch (Exception ex)
             {
@@ -125,13 +125,11 @@ namespace lorvonex
 
                 using (FileStream file = new FileStream(dlg.FileName, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
-                    HSSFWorkbook wbh = null;
-                    XSSFWorkbook wbx = null;
                     IWorkbook wb;
 
                     string ext = Path.GetExtension(dlg.FileName);
-                    if (ext == ".xls") { wbh = new HSSFWorkbook(file); wb = wbh; }
-                    else { wbx = new XSSFWorkbook(file); wb = wbx; }
+                    if (ext == ".xls") { wb = new HSSFWorkbook(file); }
+                    else { wb = new XSSFWorkbook(file); }
 
                     ISheet sh = wb.GetSheetAt(0);
                     IRow headerRow = sh.GetRow(0);
@@ -251,9 +249,6 @@ namespace lorvonex
                         else if (amt < 0)
                         {
                             importDataTable.Rows[i]["result"] = "Error: Invalid amount for " + importDataTable.Columns[j].ColumnName;
-                        }
-                        else
-                        {
                         }
 
                     }
