@@ -115,8 +115,8 @@ namespace lorvonex
                 return;
             }
 
-            short code;
-            if (!short.TryParse(txtTextECodeCol.Text, out code))
+            short codeColumn;
+            if (!short.TryParse(txtTextECodeCol.Text, out codeColumn))
             {
                 MessageBox.Show("Please enter Employee code column", "Warning", MessageBoxButton.OK,
                     MessageBoxImage.Warning);
@@ -124,8 +124,8 @@ namespace lorvonex
                 return;
             }
 
-            short dateTime;
-            if (!short.TryParse(txtTextDateTimeCol.Text, out dateTime))
+            short dateTimeColumn;
+            if (!short.TryParse(txtTextDateTimeCol.Text, out dateTimeColumn))
             {
                 MessageBox.Show("Please enter Date/Time column",
                     "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -153,8 +153,8 @@ namespace lorvonex
                         {
                             ImportType = "T",
                             TextColSeparator = cmbTextColSeparator.Text,
-                            TextCodeColumn = code,
-                            TextDateTimeColumn = dateTime,
+                            TextCodeColumn = codeColumn,
+                            TextDateTimeColumn = dateTimeColumn,
                             TextDateTimeFormat = cmbTextDateTimeFormat.Text
                         });
                         db.SaveChanges();
@@ -163,8 +163,8 @@ namespace lorvonex
                     {
                         config.ImportType = "T";
                         config.TextColSeparator = cmbTextColSeparator.Text;
-                        config.TextCodeColumn = code;
-                        config.TextDateTimeColumn = dateTime;
+                        config.TextCodeColumn = codeColumn;
+                        config.TextDateTimeColumn = dateTimeColumn;
                         config.TextDateTimeFormat = cmbTextDateTimeFormat.Text;
                         db.Entry(config).State = System.Data.Entity.EntityState.Modified;
                         db.SaveChanges();
@@ -275,7 +275,7 @@ namespace lorvonex
             txtAccessMDBPath.Text = ofd.FileName;
         }
 
-        private void btnAccessMDWBrowe_Click(object sender, RoutedEventArgs e)
+        private void btnAccessMDWBrowse_Click(object sender, RoutedEventArgs e)
         {
             Microsoft.Win32.OpenFileDialog ofd = new Microsoft.Win32.OpenFileDialog
             {
