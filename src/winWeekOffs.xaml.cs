@@ -128,8 +128,8 @@ namespace lorvonex
                     {
                         //check active period/from
                         
-                        var frm = db.Periods.Where(a=>a.Id == EnVar.ActivePeriodId).FirstOrDefault();
-                        if(frm != null)
+                        var period = db.Periods.Where(a=>a.Id == EnVar.ActivePeriodId).FirstOrDefault();
+                        if(period != null)
                         {
                             //get attendance type
                             int atid = 0;
@@ -138,25 +138,25 @@ namespace lorvonex
                             {
                                 atid = att.Id;
                                 //update attendance status
-                                DateTime StartDate = frm.DateStart;
-                                while (StartDate <= frm.DateEnd)
+                                DateTime StartDate = period.DateStart;
+                                while (StartDate <= period.DateEnd)
                                 {
-                                    bool IsHoliday = false;
+                                    bool IsWorkingDay = false;
                                     if (StartDate.DayOfWeek == DayOfWeek.Sunday & chkSun.IsChecked == false)
-                                        IsHoliday = true;
+                                        IsWorkingDay = true;
                                     if (StartDate.DayOfWeek == DayOfWeek.Monday & chkMon.IsChecked == false)
-                                        IsHoliday = true;
+                                        IsWorkingDay = true;
                                     if (StartDate.DayOfWeek == DayOfWeek.Tuesday & chkTue.IsChecked == false)
-                                        IsHoliday = true;
+                                        IsWorkingDay = true;
                                     if (StartDate.DayOfWeek == DayOfWeek.Wednesday & chkWed.IsChecked == false)
-                                        IsHoliday = true;
+                                        IsWorkingDay = true;
                                     if (StartDate.DayOfWeek == DayOfWeek.Thursday & chkThu.IsChecked == false)
-                                        IsHoliday = true;
+                                        IsWorkingDay = true;
                                     if (StartDate.DayOfWeek == DayOfWeek.Friday & chkFri.IsChecked == false)
-                                        IsHoliday = true;
+                                        IsWorkingDay = true;
                                     if (StartDate.DayOfWeek == DayOfWeek.Saturday & chkSat.IsChecked == false)
-                                        IsHoliday = true;
-                                    if (IsHoliday == true)
+                                        IsWorkingDay = true;
+                                    if (IsWorkingDay == true)
                                         StartDate = StartDate.AddDays(1);
                                     else
                                     {
