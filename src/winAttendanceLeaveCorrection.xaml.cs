@@ -58,7 +58,7 @@ namespace lorvonex
         public class GridItem
         {
             public int empid { get; set; }
-            public int compid { get; set; }
+            public int attendanceid { get; set; }
             public string empcode { get; set; }
             public string empname { get; set; }
             public string department { get; set; }
@@ -88,7 +88,7 @@ namespace lorvonex
                                   select new GridItem
                                   {
                                       empid = emp.Id,
-                                      compid = AttendanceId,
+                                      attendanceid = AttendanceId,
                                       empcode = emp.EmployeeCode,
                                       empname = emp.DisplayName,
                                       department = dep.Name,
@@ -128,7 +128,7 @@ namespace lorvonex
             using (AppDbContext ctx = new AppDbContext())
             {
                 int LocationId = (int)this.cmbLocation.SelectedValue;
-                int AttendanceId = this.gridItems.First().compid;
+                int AttendanceId = this.gridItems.First().attendanceid;
                 foreach (GridItem emp in this.gridItems)
                 {
                         AttendanceCorrection corr = ctx.AttendanceCorrections
