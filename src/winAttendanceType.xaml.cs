@@ -31,12 +31,12 @@ namespace lorvonex
             }
             using (AppDbContext dc = new AppDbContext())
             {
-                foreach (Component lt in dc.Components.Where(a => a.CompType.ToUpper() == "F").OrderBy(a => a.SortId).ToList())
+                foreach (Component comp in dc.Components.Where(a => a.CompType.ToUpper() == "F").OrderBy(a => a.SortId).ToList())
                 {
                     CheckBox chk = new CheckBox()
                     {
-                        Uid = lt.Id.ToString(),
-                        Content = lt.Name
+                        Uid = comp.Id.ToString(),
+                        Content = comp.Name
                     };
                     lstEncashComps.Items.Add(chk);
                 }

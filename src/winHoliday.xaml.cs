@@ -58,10 +58,10 @@ namespace lorvonex
             if (cmbyear.SelectedIndex < 0 ) return ;
             using (var db = new lorvonex.Models.AppDbContext())
             {
-                int yearnow = Convert.ToInt16(cmbyear.SelectedItem);
+                int year = Convert.ToInt16(cmbyear.SelectedItem);
                 int location = Convert.ToInt32(cmblocation.SelectedValue);
-                DateTime datefrom = new DateTime(yearnow, 1, 1);
-                DateTime dateto = new DateTime(yearnow, 12, 31);
+                DateTime datefrom = new DateTime(year, 1, 1);
+                DateTime dateto = new DateTime(year, 12, 31);
                 var items = db.Holidays.Where(a => a.Date >= datefrom && a.Date <= dateto && a.LocationId == location).OrderBy(b => b.Date).Select(h => new GridItem { id = h.Id, name = h.Name, date = h.Date, datedisplay = "", edit = "Edit", delete = "Delete" }).ToList();
                 items.ForEach(a => { a.datedisplay = a.date.ToString("dd/MM/yyyy"); });
                 dataGrid.ItemsSource = null;
@@ -161,7 +161,7 @@ namespace lorvonex
 
         private void DeleteColumn_Click(object sender, RoutedEventArgs e)
         {
-            GridItem nosetting = ((Hyperlink)e.OriginalSource).DataContext as GridItem;
+            GridItem rowdata = ((Hyperlink)e.OriginalSource).DataContext as GridItem;
             MessageBoxResult messageBoxResult = MessageBox.Show("Are you sure you want to delete this Item?", "Confirm Delete", MessageBoxButton.YesNo, MessageBoxImage.Question);
 
             if (messageBoxResult == MessageBoxResult.Yes)
@@ -169,7 +169,7 @@ namespace lorvonex
                 // delete item from data source
                 using (var db = new lorvonex.Models.AppDbContext())
                 {
-                    var tbl = db.Holidays.Find(nosetting.id);
+                    var tbl = db.Holidays.Find(rowdata.id);
                     if (tbl == null) { MessageBox.Show("Data not found."); return; }
                     db.Holidays.Remove(tbl);
                     db.SaveChanges();
