@@ -76,7 +76,7 @@ namespace lorvonex
                     period = db.Periods.Find(EnVar.ActivePeriodId);
                     if (period == null)
                     {
-                        var result = MessageBox.Show("No active period found. Please set an active period and try again.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
+                        MessageBox.Show("No active period found. Please set an active period and try again.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                         this.lblPeriod.Content = "None";
                         return;
                     }
@@ -92,7 +92,7 @@ namespace lorvonex
             }
             catch (Exception ex)
             {
-                var result = MessageBox.Show("An error occurred. Please try again.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("An error occurred. Please try again.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             
         }
@@ -205,7 +205,7 @@ namespace lorvonex
             catch (Exception ex)
             {
                 Logger.LogIt("error", "winAttendanceImport | btnSave_Click | " + ex.Message);
-                var result = MessageBox.Show("A problem occurred while generating template. Please try again.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("A problem occurred while generating template. Please try again.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -280,7 +280,7 @@ namespace lorvonex
                         }
                         ISheet xssSheet = xssWorkbook.GetSheetAt(0);
 
-                        IRow headerRow = (IRow)xssSheet.GetRow(0);
+                        IRow headerRow = xssSheet.GetRow(0);
                         foreach (ICell headerCell in headerRow)
                         {
                             importDataTable.Columns.Add(headerCell.ToString());

@@ -283,10 +283,7 @@ namespace lorvonex
                     var line = await reader.ReadLineAsync();
                     var lineparts = line.Split(colSeparator);
 
-                    int lc = lineparts.Length;
-                    int? cc = setting.TextCodeColumn == null ? null : (int?)setting.TextCodeColumn;
-
-                    if (lc < cc && cc != null)
+                    if (lineparts.Length < setting.TextCodeColumn && setting.TextCodeColumn != null)
                     {
                         importLog.Add("Line No. " + Count + " skipped due to invalid format (Collection size smaller than Code Column # Specification)");
                     }
@@ -376,7 +373,7 @@ namespace lorvonex
 
                         if (fileExtension == ".xls")
                         {
-                            workbook = (IWorkbook)new HSSFWorkbook(reader);
+                            workbook = new HSSFWorkbook(reader);
                         }
                         else //2. Reading from a OpenXml Excel file (2007 format; *.xlsx)
                         {

@@ -100,10 +100,10 @@ namespace lorvonex
 
                     Models.Shift shift = new Models.Shift();
                     shift.Name = ShiftName;
-                    shift.StartHH = Convert.ToInt16(starthh);
-                    shift.StartMM = Convert.ToInt16(startmm);
-                    shift.EndHH = Convert.ToInt16(endhh);
-                    shift.EndMM = Convert.ToInt16(endmm);
+                    shift.StartHH = starthh;
+                    shift.StartMM = startmm;
+                    shift.EndHH = endhh;
+                    shift.EndMM = endmm;
                     shift.IsDefault = defaultshift;
                     db.Shifts.Add(shift);
 
