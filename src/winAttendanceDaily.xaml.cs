@@ -306,7 +306,7 @@ namespace lorvonex
 
                     Dispatcher.Invoke(new Action(() =>
                     {
-                        Int32 perct = Convert.ToInt32((RecordNumber * 100) / attData.Count);
+                        Int32 perct = (RecordNumber * 100) / attData.Count;
                         prog1.Value = perct;
                         lblProgress.Content = "Record " + RecordNumber.ToString() + " of " + attData.Count.ToString() + " processed (" + perct.ToString() + "%)";
                     }));

@@ -317,7 +317,7 @@ namespace lorvonex
                         RecordNumber++;
                         this.Dispatcher.Invoke(() =>
                         {
-                            int prog = Convert.ToInt32((RecordNumber * 100)/attData.Count);
+                            int prog = (RecordNumber * 100)/attData.Count;
                             prog1.Value = prog;
                             lblProgress.Content = "Record " + RecordNumber.ToString() + " of " + attData.Count.ToString() + " processed (" + prog.ToString() + "%)";
                         });

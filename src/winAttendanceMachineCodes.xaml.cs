@@ -41,7 +41,7 @@ namespace lorvonex
             catch (Exception ex)
             {
                 Logger.LogIt("error", "winAttendanceMachineCodes | Window_Loaded | " + ex.Message);
-                MessageBox.Show("An error occurred. \n" + ex.Message.ToString(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("An error occurred. \n" + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -81,7 +81,7 @@ namespace lorvonex
             catch (Exception ex)
             {
                 Logger.LogIt("error", "winAttendanceMachineCodes | LoadData | " + ex.Message);
-                MessageBox.Show("An error occurred. \n" + ex.Message.ToString(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("An error occurred. \n" + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -130,7 +130,7 @@ namespace lorvonex
             catch (Exception ex)
             {
                 Logger.LogIt("error", "winAttendanceMachineCodes | btnSave_Click | " + ex.Message);
-                MessageBox.Show("An error occurred. \n" + ex.Message.ToString(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show("An error occurred. \n" + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
