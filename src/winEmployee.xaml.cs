@@ -988,7 +988,7 @@ namespace lorvonex
 
         private void btnAddRelative_Click(object sender, RoutedEventArgs e)
         {
-            winEmployeRelativeDialog win = new winEmployeRelativeDialog() { Owner = this };
+            winEmployeeRelativeDialog win = new winEmployeeRelativeDialog() { Owner = this };
             win.RecordId = 0;
             if (win.ShowDialog() == false)
             {
@@ -1040,7 +1040,7 @@ namespace lorvonex
             if (!(((Hyperlink)e.OriginalSource).DataContext is RelativeDTO rowData))
                 return;
 
-            winEmployeRelativeDialog win = new winEmployeRelativeDialog() { Owner = this };
+            winEmployeeRelativeDialog win = new winEmployeeRelativeDialog() { Owner = this };
             win.RecordId = rowData.id;
             win.Relationship = rowData.relation;
             win.RelativeName = rowData.name;

@@ -7,7 +7,7 @@ namespace lorvonex
     /// <summary>
     /// Interaction logic for winEmployeeRelativeDialog.xaml
     /// </summary>
-    public partial class winEmployeRelativeDialog : Window
+    public partial class winEmployeeRelativeDialog : Window
     {
         public int RecordId { get; set;}
         public string Relationship {get;set;}
@@ -15,7 +15,7 @@ namespace lorvonex
         public DateTime? DateOfBirth { get; set; }
         public Boolean IsDependent { get; set; }
 
-        public winEmployeRelativeDialog()
+        public winEmployeeRelativeDialog()
         {
             InitializeComponent();
         }
