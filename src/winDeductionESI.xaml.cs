@@ -186,7 +186,7 @@ namespace lorvonex
 
         #region TAB 3 — ESI LOCATIONS
 
-        private void tabl3_GotFocus(object sender, RoutedEventArgs e)
+        private void tab3_GotFocus(object sender, RoutedEventArgs e)
         {
             if (locations != null && locations.Count > 0) return;
 
@@ -221,11 +221,11 @@ namespace lorvonex
                 {
                     foreach (LocationDTO l in locations)
                     {
-                        Location newlocation = db.Locations.Find(l.id);
-                        if (newlocation != null)
+                        Location location = db.Locations.Find(l.id);
+                        if (location != null)
                         {
-                            newlocation.ESIApplicable = l.applicable;
-                            db.Entry(newlocation).State = EntityState.Modified;
+                            location.ESIApplicable = l.applicable;
+                            db.Entry(location).State = EntityState.Modified;
                         }
                     }
                     db.SaveChanges();

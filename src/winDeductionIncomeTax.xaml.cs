@@ -76,8 +76,8 @@ namespace lorvonex
             {
                 using (AppDbContext db = new AppDbContext())
                 {
-                    var rates = (from r in db.IncomeTaxRates select r.FyEndDate).Distinct().ToList();
-                    foreach (var fy in rates)
+                    var fyEndDates = (from r in db.IncomeTaxRates select r.FyEndDate).Distinct().ToList();
+                    foreach (var fy in fyEndDates)
                         cmbFyDate.Items.Add(fy.ToString("MMM dd, yyyy"));
                 }
             }
@@ -159,7 +159,7 @@ namespace lorvonex
             }
         }
 
-        private void tabl3_GotFocus(object sender, RoutedEventArgs e)
+        private void tab3_GotFocus(object sender, RoutedEventArgs e)
         {
             if (this.locations != null && this.locations.Count > 0)
                 return;
@@ -226,14 +226,14 @@ namespace lorvonex
                 {
                     foreach (var sc in this.components)
                     {
-                        int chkIds = 0;
-                        if (sc.basic) chkIds++;
-                        if (sc.hra) chkIds++;
-                        if (sc.profit) chkIds++;
-                        if (sc.perk) chkIds++;
-                        if (sc.entall) chkIds++;
-                        if (sc.exempt || sc.exemptalt) chkIds++;
-                        if (chkIds > 1)
+                        int checkedCount = 0;
+                        if (sc.basic) checkedCount++;
+                        if (sc.hra) checkedCount++;
+                        if (sc.profit) checkedCount++;
+                        if (sc.perk) checkedCount++;
+                        if (sc.entall) checkedCount++;
+                        if (sc.exempt || sc.exemptalt) checkedCount++;
+                        if (checkedCount > 1)
                         {
                             MessageBox.Show("Please select only one from 'Basic', 'HRA', 'Profits', 'Perks', 'Entertainment Allowance' for " + sc.name, "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return;

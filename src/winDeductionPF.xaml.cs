@@ -245,7 +245,7 @@ namespace lorvonex
         /// <summary>
         /// Load locations on user clicking tab 3
         /// </summary>
-        private void tabl3_GotFocus(object sender, RoutedEventArgs e)
+        private void tab3_GotFocus(object sender, RoutedEventArgs e)
         {
             if (locations != null && locations.Count > 0) return;
             try
