@@ -384,16 +384,16 @@ namespace lorvonex
                     return;
                 }
 
-                decimal pcenm;
-                if (!decimal.TryParse(txtPercentMin.Text, out pcenm) || pcenm < 0)
+                decimal percentMin;
+                if (!decimal.TryParse(txtPercentMin.Text, out percentMin) || percentMin < 0)
                 {
                     MessageBox.Show("Please enter a valid Minimum Amount.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                     txtPercentMin.Focus(); txtPercentMin.SelectAll();
                     return;
                 }
 
-                decimal pcenx;
-                if (!decimal.TryParse(txtPercentMax.Text, out pcenx) || pcenx < 0)
+                decimal percentMax;
+                if (!decimal.TryParse(txtPercentMax.Text, out percentMax) || percentMax < 0)
                 {
                     MessageBox.Show("Please enter a valid Maximum Amount.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);
                     txtPercentMax.Focus(); txtPercentMax.SelectAll();
@@ -434,8 +434,8 @@ namespace lorvonex
                     item.PercentConditionLessThan = true;
                 }
                 item.Percentage = pcent;
-                item.PercentMin = pcenm;
-                item.PercentMax = pcenx;
+                item.PercentMin = percentMin;
+                item.PercentMax = percentMax;
 
                 ds.Entry(item).State = System.Data.Entity.EntityState.Modified;
                 ds.DeductionPercentComponents.RemoveRange(ds.DeductionPercentComponents.Where(a => a.DeductionId == DeductionId).ToList());
@@ -525,7 +525,6 @@ namespace lorvonex
                 dialog.alias = gridItem.Alias;
                 dialog.dedtype = gridItem.DedType;
                 dialog.sortid = gridItem.SortId;
-                dialog.active = gridItem.IsActive;
                 dialog.active = gridItem.IsActive;
             }
 
