@@ -32,16 +32,16 @@ namespace lorvonex
                 using (AppDbContext db = new AppDbContext())
                 {
                     //get employee code configuration
-                    var conf = db.AppConfigs.Select(ac => new configaap
+                    var conf = db.AppConfigs.Select(ac => new configapp
                         {
-                            perfix = ac.EmployeeCodePrefix,
+                            prefix = ac.EmployeeCodePrefix,
                             suffix = ac.EmployeeCodeSuffix, 
                             num = ac.EmployeeCodeLength == null ? 0 : (int)ac.EmployeeCodeLength
                         }).FirstOrDefault();
-                    if (conf.perfix != null)
+                    if (conf.prefix != null)
                     {
                         //populate textboxes
-                        txtPrefix.Text = conf.perfix;
+                        txtPrefix.Text = conf.prefix;
                         txtSuffix.Text = conf.suffix;
                         numLength.Text = conf.num.ToString();
                     }
@@ -145,10 +145,10 @@ namespace lorvonex
         }
 
 
-        public class configaap
+        public class configapp
         {
             //configuration model
-            public string perfix;
+            public string prefix;
             public string suffix;
             public int num;
         }
