@@ -389,7 +389,7 @@ namespace lorvonex
                             PermanentPin = importDataTable.Rows[i]["perpin"].ToString(),
                             PresentAddressLine1 = importDataTable.Rows[i]["preaddline1"].ToString().Length > 100 ? importDataTable.Rows[i]["preaddline1"].ToString().Substring(0, 100) : importDataTable.Rows[i]["preaddline1"].ToString(),
                             PresentAddressLine2 = importDataTable.Rows[i]["preaddline2"].ToString().Length > 100 ? importDataTable.Rows[i]["preaddline2"].ToString().Substring(0, 100) : importDataTable.Rows[i]["preaddline2"].ToString(),
-                            PresentCity = importDataTable.Rows[i]["precity"].ToString().Length > 100 ? importDataTable.Rows[i]["precity"].ToString().Substring(0, 100).Substring(0, 100) : importDataTable.Rows[i]["precity"].ToString(),
+                            PresentCity = importDataTable.Rows[i]["precity"].ToString().Length > 100 ? importDataTable.Rows[i]["precity"].ToString().Substring(0, 100) : importDataTable.Rows[i]["precity"].ToString(),
                             PresentState = importDataTable.Rows[i]["prestate"].ToString().Length > 100 ? importDataTable.Rows[i]["prestate"].ToString().Substring(0, 100) : importDataTable.Rows[i]["prestate"].ToString(),
                             PresentCountry = importDataTable.Rows[i]["precountry"].ToString().Length > 100 ? importDataTable.Rows[i]["precountry"].ToString().Substring(0, 100) : importDataTable.Rows[i]["precountry"].ToString(),
                             PresentPin = importDataTable.Rows[i]["prepin"].ToString(),
