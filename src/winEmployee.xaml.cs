@@ -1111,13 +1111,13 @@ namespace lorvonex
                 return;
             using (AppDbContext _context = new AppDbContext())
             {
-                var nextId = _context.Employees.Where(a => a.Id < EmployeeId).OrderByDescending(x => x.Id).Select(z => z.Id).FirstOrDefault();
-                if (nextId == 0)
+                var prevId = _context.Employees.Where(a => a.Id < EmployeeId).OrderByDescending(x => x.Id).Select(z => z.Id).FirstOrDefault();
+                if (prevId == 0)
                 {
                     MessageBox.Show("Previous employee not found.");
                     return;
                 }
-                EmployeeId = nextId;
+                EmployeeId = prevId;
                 LoadData();
                 LoadRelatives();
                 EnableDisableControls();

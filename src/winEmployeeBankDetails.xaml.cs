@@ -46,9 +46,9 @@ namespace lorvonex
         {
             try
             {
-                using (AppDbContext dbxContext = new AppDbContext())
+                using (AppDbContext dbContext = new AppDbContext())
                 {
-                    bankemps = dbxContext.Employees.Where(a => a.IsActive == true).Select
+                    bankemps = dbContext.Employees.Where(a => a.IsActive == true).Select
                                 (emp => new BankEmp
                                 {
                                     employeeid = emp.Id,

@@ -131,12 +131,12 @@ namespace lorvonex
                 return;
             }
 
-            var empx = employees.Where(a =>
+            var filteredEmployees = employees.Where(a =>
             (chkActive.IsChecked == true ? a.isactive == true : true) &&
             (!String.IsNullOrWhiteSpace(searchFilter) ? a.empname.ToLower().Contains(searchFilter.ToLower()) : true)
             ).ToList();
 
-            dataGrid.ItemsSource = empx;
+            dataGrid.ItemsSource = filteredEmployees;
 
         }
 

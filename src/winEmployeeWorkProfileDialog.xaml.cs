@@ -75,7 +75,7 @@ namespace lorvonex
                         shift = shifts.TryGetValue(w.ShiftId, out string s) ? s : "",
                         delete = "Delete"
                     }).ToList();
-                GridDate.ItemsSource = profiles;
+                GridProfiles.ItemsSource = profiles;
             }
         }
 
