@@ -283,7 +283,7 @@ namespace lorvonex
             // get records from datatable and save 
             try
             {
-                int size = 0;
+                int skipped = 0;
                 int imported = 0;
                 List<string> importLog = new List<string>();
                 // i = 1 the first rows in the datatable is the record for columns. it will be skipped while looping
@@ -298,7 +298,7 @@ namespace lorvonex
                         // check if designation already exist
                         if (db.Designations.Where(a => a.Name.ToLower() == _designation.ToLower()).Count() > 0)
                         {
-                            size += 1;
+                            skipped += 1;
                             importLog.Add("Row # " + i.ToString() + ": Skipped. Record already exist.");
                             continue;
                         }
@@ -307,7 +307,7 @@ namespace lorvonex
                         Grade gd = db.Grades.Where(a => a.Name.ToLower() == _grade.ToLower()).FirstOrDefault();
                         if (gd == null)
                         {
-                            size += 1;
+                            skipped += 1;
                             importLog.Add("Row # " + i.ToString() + ": Skipped. Grade is not valid.");
                             continue;
                         }
@@ -327,7 +327,7 @@ namespace lorvonex
                 // display success msg
                 MessageBoxResult mbResult = MessageBox.Show("Import results: " +
                     "\nRecords successfully imported: " + imported.ToString() +
-                    "\nRecords skipped: " + size.ToString() + "\n\nDo you want to see import log?",
+                    "\nRecords skipped: " + skipped.ToString() + "\n\nDo you want to see import log?",
                     "Import Results", MessageBoxButton.YesNo, MessageBoxImage.Question);
                 if (mbResult == MessageBoxResult.Yes)
                 {

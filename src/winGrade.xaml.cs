@@ -39,14 +39,14 @@ namespace lorvonex
 
         private void btnAdd_Click(object sender, RoutedEventArgs e)
         {
-            winDialogText winx = new winDialogText { Owner = this };
-            winx.TitleText = "Add Grade";
-            winx.Prompt = "Grade Name";
-            winx.MaxLength = 20;
-            winx.UserInput = "";
-            if (winx.ShowDialog() == true)
+            winDialogText win = new winDialogText { Owner = this };
+            win.TitleText = "Add Grade";
+            win.Prompt = "Grade Name";
+            win.MaxLength = 20;
+            win.UserInput = "";
+            if (win.ShowDialog() == true)
             {
-                string name = winx.GetUserInput();
+                string name = win.GetUserInput();
                 if (string.IsNullOrWhiteSpace(name)) { MessageBox.Show("Please enter grade name.", "Input Required", MessageBoxButton.OK, MessageBoxImage.Warning); return; }
 
                 using (var db = new AppDbContext())
@@ -64,14 +64,14 @@ namespace lorvonex
         private void EditColumn_Click(object sender, RoutedEventArgs e)
         {
             Item rowData = ((Hyperlink)e.OriginalSource).DataContext as Item;
-            winDialogText winx = new winDialogText { Owner = this };
-            winx.TitleText = "Edit Grade";
-            winx.Prompt = "Grade Name";
-            winx.MaxLength = 20;
-            winx.UserInput = rowData.name;
-            if (winx.ShowDialog() == true)
+            winDialogText win = new winDialogText { Owner = this };
+            win.TitleText = "Edit Grade";
+            win.Prompt = "Grade Name";
+            win.MaxLength = 20;
+            win.UserInput = rowData.name;
+            if (win.ShowDialog() == true)
             {
-                string name = winx.GetUserInput();
+                string name = win.GetUserInput();
 
                 using (var db = new AppDbContext())
                 {
