@@ -238,11 +238,11 @@ namespace lorvonex
         {
             if (chkCondition.IsChecked == true)
             {
-                stackCondition.IsEnabled = true; stackCondition1.IsEnabled = true;
+                stackCondition.IsEnabled = true; stackConditionComps.IsEnabled = true;
             }
             else
             {
-                stackCondition.IsEnabled = false; stackCondition1.IsEnabled = false;
+                stackCondition.IsEnabled = false; stackConditionComps.IsEnabled = false;
             }
         }
 
