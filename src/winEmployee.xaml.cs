@@ -988,7 +988,7 @@ namespace lorvonex
 
         private void btnAddRelative_Click(object sender, RoutedEventArgs e)
         {
-            winEmployeRelativeDialog win = new winEmployeRelativeDialog() { Owner = this };
+            winEmployeeRelativeDialog win = new winEmployeeRelativeDialog() { Owner = this };
             win.RecordId = 0;
             if (win.ShowDialog() == false)
             {
@@ -1040,7 +1040,7 @@ namespace lorvonex
             if (!(((Hyperlink)e.OriginalSource).DataContext is RelativeDTO rowData))
                 return;
 
-            winEmployeRelativeDialog win = new winEmployeRelativeDialog() { Owner = this };
+            winEmployeeRelativeDialog win = new winEmployeeRelativeDialog() { Owner = this };
             win.RecordId = rowData.id;
             win.Relationship = rowData.relation;
             win.RelativeName = rowData.name;
@@ -1111,13 +1111,13 @@ namespace lorvonex
                 return;
             using (AppDbContext _context = new AppDbContext())
             {
-                var nextId = _context.Employees.Where(a => a.Id < EmployeeId).OrderByDescending(x => x.Id).Select(z => z.Id).FirstOrDefault();
-                if (nextId == 0)
+                var prevId = _context.Employees.Where(a => a.Id < EmployeeId).OrderByDescending(x => x.Id).Select(z => z.Id).FirstOrDefault();
+                if (prevId == 0)
                 {
                     MessageBox.Show("Previous employee not found.");
                     return;
                 }
-                EmployeeId = nextId;
+                EmployeeId = prevId;
                 LoadData();
                 LoadRelatives();
                 EnableDisableControls();
