@@ -172,15 +172,15 @@ namespace lorvonex
                 StreamWriter writer = new StreamWriter(myfile);
                 foreach (DataDTO dd in dataItems)
                 {
-                    string uan = dd.uan + "#~#";
-                    uan += dd.empname + "#~#";
-                    uan += dd.pfwages.ToString() + "#~#";
-                    uan += dd.pensionwages.ToString() + "#~#";
-                    uan += dd.edliwages.ToString() + "#~#";
-                    uan += dd.pfemployee.ToString() + "#~#";
-                    uan += dd.pfemployer.ToString() + "#~#";
-                    uan += dd.pension.ToString() + "#~#";
-                    writer.WriteLine(uan);
+                    string record = dd.uan + "#~#";
+                    record += dd.empname + "#~#";
+                    record += dd.pfwages.ToString() + "#~#";
+                    record += dd.pensionwages.ToString() + "#~#";
+                    record += dd.edliwages.ToString() + "#~#";
+                    record += dd.pfemployee.ToString() + "#~#";
+                    record += dd.pfemployer.ToString() + "#~#";
+                    record += dd.pension.ToString() + "#~#";
+                    writer.WriteLine(record);
                 }
                 writer.Close();
                 writer.Dispose();
