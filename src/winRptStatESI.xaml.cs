@@ -113,7 +113,7 @@ namespace lorvonex
                     }).ToList();
 
 
-                    dataItems.ForEach(a => a.doe = a._doe == null ? a.doe = "" :
+                    dataItems.ForEach(a => a.doe = a._doe == null ? "" :
                     a._doe.Value.ToString("dd-MM-yyyy", DateTimeFormatInfo.InvariantInfo));
 
                 foreach (var d in dataItems)
