@@ -9,7 +9,7 @@ using lorvonex.Models;
 namespace lorvonex
 {
     /// <summary>
-    /// Interaction logic for WinRptStatPF.xaml
+    /// Interaction logic for winRptStatPF.xaml
     /// </summary>
     public partial class winRptStatPF : Window
     {
