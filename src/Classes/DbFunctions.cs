@@ -112,12 +112,12 @@ namespace lorvonex.Classes
                         return 0;
                     }
 
-                    var prevPeriod = _context.Periods.Where(a => a.DateStart > period.DateStart).OrderBy(a => a.DateStart).FirstOrDefault();
-                    if (prevPeriod == null)
+                    var nextPeriod = _context.Periods.Where(a => a.DateStart > period.DateStart).OrderBy(a => a.DateStart).FirstOrDefault();
+                    if (nextPeriod == null)
                     {
                         return 0;
                     }
-                    return prevPeriod.Id;
+                    return nextPeriod.Id;
 
                 }
             }
@@ -293,27 +293,27 @@ namespace lorvonex.Classes
                     var employees = _context.Employees.Where(a => a.IsActive == true).Select(a => a.Id).ToList();
                     foreach (var empid in employees)
                     {
-                        var distinctSalaries = _context.Salaries.Where(a => a.EmployeeId == empid).OrderByDescending(a => a.StartDate).Select(a => a.StartDate).Distinct().ToList();
+                        var startDates = _context.Salaries.Where(a => a.EmployeeId == empid).OrderByDescending(a => a.StartDate).Select(a => a.StartDate).Distinct().ToList();
   
                        
                         bool latestFound = false;
 
-                        foreach(var distinctSalary in distinctSalaries.OrderByDescending(a => a.Date))
+                        foreach(var startDate in startDates.OrderByDescending(a => a.Date))
                         {
-                            if (distinctSalary > period.DateEnd)
+                            if (startDate > period.DateEnd)
                             {
-                                SetActiveSalary(empid, distinctSalary, false);
+                                SetActiveSalary(empid, startDate, false);
                             }
                             else
                             {
                                 if (latestFound == false)
                                 {
-                                    SetActiveSalary(empid, distinctSalary, true);
+                                    SetActiveSalary(empid, startDate, true);
                                     latestFound = true;
                                 }
                                 else
                                 {
-                                    SetActiveSalary(empid, distinctSalary, false);
+                                    SetActiveSalary(empid, startDate, false);
                                 }
                             }
                         }
