@@ -21,11 +21,10 @@ namespace lorvonex.Classes {
 			const string chars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ0123456789";
 			using (RNGCryptoServiceProvider random = new RNGCryptoServiceProvider()) {
 				byte[] buffer = new byte[4];
-				string y = new string(Enumerable.Repeat(chars, length).Select(s => {
+				return new string(Enumerable.Repeat(chars, length).Select(s => {
 					random.GetBytes(buffer);
 					return s[(int)(BitConverter.ToUInt32(buffer, 0) % (uint)s.Length)];
 				}).ToArray());
-				return y;
 			}
 		}
 
@@ -167,7 +166,7 @@ namespace lorvonex.Classes {
 			string thePart = "";
 			string theDecPart = "";
 			string finalValue = "";
-			decimal number = System.Convert.ToDecimal(input);
+			decimal number = input;
 			if (number > decimal.Zero)
 				finalValue = prefix;
 			else if (number < decimal.Zero) {
