@@ -31,11 +31,11 @@ namespace lorvonex
             txtAlias.Text = alias;
             txtSortId.Text = sortid.ToString();
 
-            cmbCompType.Items.Add(new KeyValueItem<string, string>("F", "Fixed Monthly"));
-            cmbCompType.Items.Add(new KeyValueItem<string, string>("R", "Rate Based"));
-            cmbCompType.Items.Add(new KeyValueItem<string, string>("C", "Calculated Rate"));
-            cmbCompType.Items.Add(new KeyValueItem<string, string>("T", "Time Linked"));
-            cmbCompType.Items.Add(new KeyValueItem<string, string>("M", "Manual"));
+            cmbCompType.Items.Add(new Classes.KeyValue<string, string>("F", "Fixed Monthly"));
+            cmbCompType.Items.Add(new Classes.KeyValue<string, string>("R", "Rate Based"));
+            cmbCompType.Items.Add(new Classes.KeyValue<string, string>("C", "Calculated Rate"));
+            cmbCompType.Items.Add(new Classes.KeyValue<string, string>("T", "Time Linked"));
+            cmbCompType.Items.Add(new Classes.KeyValue<string, string>("M", "Manual"));
             cmbCompType.SelectedValue = this.comptype;
 
             Chkactive.IsChecked = active;

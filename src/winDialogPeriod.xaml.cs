@@ -29,7 +29,7 @@ namespace lorvonex
                     List<Period> periods = db.Periods.OrderByDescending(a => a.DateStart).ToList();
                     foreach (Period period in periods)
                     {
-                        cmbPeriod.Items.Add(new Pair<int, string>(period.Id, period.Name));
+                        cmbPeriod.Items.Add(new Classes.KeyValue<int, string>(period.Id, period.Name));
                     }
                 }
             }

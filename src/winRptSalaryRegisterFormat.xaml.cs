@@ -43,7 +43,7 @@ namespace lorvonex
                 {
                     foreach (var format in db.SalaryRegisterFormats)
                     {
-                        cmbSets.Items.Add(new ComboPair<int, string>(format.Id, format.Name));
+                        cmbSets.Items.Add(new KeyValue<int, string>(format.Id, format.Name));
                     }
                 }
             }
