@@ -537,7 +537,7 @@ namespace lorvonex.Classes
                     }
                     DataLineNo++;
                 }
-                doc.CloseDocument();
+                doc.Close();
                 return FilePath;
             }
             catch (Exception ex)

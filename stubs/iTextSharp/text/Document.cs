@@ -1,5 +1,5 @@
 // Stand-in for iTextSharp's Document: pages of a PDF written with PDFsharp. Tables flow down from the
-// top margin and go on to a new page when a row does not fit; CloseDocument saves to the writer's stream.
+// top margin and go on to a new page when a row does not fit; Close saves to the writer's stream.
 using System;
 using System.IO;
 using PdfSharp.Drawing;
@@ -72,7 +72,7 @@ namespace iTextSharp.text
         }
 
         // Like iText, leaves out a last page that nothing was put on (e.g. after a closing page break).
-        public void CloseDocument()
+        public void Close()
         {
             Graphics?.Dispose();
             Graphics = null;
