@@ -32,7 +32,7 @@ namespace lorvonex
             {
                 foreach (var grd in db.Grades.OrderBy(a=>a.Name))
                 {
-                    cmbGrade.Items.Add(new TextValuePair<string, int>(grd.Name, grd.Id));
+                    cmbGrade.Items.Add(new Classes.TextValuePair<string, int>(grd.Name, grd.Id));
                 }
             }
 

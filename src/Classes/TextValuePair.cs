@@ -1,4 +1,4 @@
-namespace lorvonex {
+namespace lorvonex.Classes {
 	/// <summary>Combo box item: Text is shown, Value is the selected value.</summary>
 	public class TextValuePair<T, V> {
 		public TextValuePair(T text, V value) {
