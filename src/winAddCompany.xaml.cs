@@ -121,7 +121,7 @@ namespace lorvonex
             if (timer != null)
                 timer.Dispose();
 
-            timer = new Timer(ProgressBar, null, 0, 200);
+            timer = new Timer(AdvanceProgress, null, 0, 200);
 
             worker.RunWorkerAsync();
 
@@ -172,7 +172,7 @@ namespace lorvonex
         }
 
 
-        void ProgressBar(Object state)
+        void AdvanceProgress(Object state)
         {
             //executed on thread
             this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Send,
